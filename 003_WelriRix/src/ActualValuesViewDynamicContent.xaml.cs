@@ -7,7 +7,6 @@ using System.Windows.Media;
 
 using System.ServiceModel;
 using GartarioWCFLibrary.Model;
-using WelriRix.PortGartario;
 using WelriRix.Language;
 using GartarioWCFLibrary.HelperClass;
 

@@ -4,10 +4,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
-using WelriRix.Model.Helper;
-using WelriRix.Model;
 using System.IO.Ports;
-using GartarioWCFLibrary.Model.Json;
 using WelriRix.Language;
 using System.Threading;
 using System.Windows.Threading;
@@ -177,7 +174,7 @@ namespace WelriRix
             pCurrentSubDeviceLink.uc5ParamID = ParamID3;
             if ((pCurrentParam = GetCurrentParam(pCurrentSubDeviceLink)) != null)
             {
-                this.TL1Label.SetBinding(Label.ContentProperty, (MultiBinding)oSubDeviceMultiBindings.getBindingByLink(pCurrentSubDeviceLink, pCurrentParam));
+                this.TL1Label.SetBinding(Label.ContentProperty, (System.Windows.Data.MultiBinding)oSubDeviceMultiBindings.getBindingByLink(pCurrentSubDeviceLink, pCurrentParam));
                 this.TL1Label.ToolTip = CreateLabelWithBinding(pCurrentParam.strResourceToolTip);
 
                 MyTemperature1TextBoxHandler = new ActualValuesView_TextBoxHandler(pCurrentParam, m_oSubDevice.strLocation, false, this);

@@ -149,6 +149,7 @@ namespace WelriRix
 
         private void ChangeFwIdsExitButton_Click(object sender, RoutedEventArgs e)
         {
+            Close();
         }
     }
 }

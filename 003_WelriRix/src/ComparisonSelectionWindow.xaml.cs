@@ -9,8 +9,7 @@ using System.ComponentModel;
 using System.Threading;
 using System.Windows.Threading;
 using GartarioWCFLibrary.Model;
-using GartarioWCFLibrary.Component;
-using GartarioWCFLibrary.ExternalController.ModelAccess;
+using static GartarioWCFLibrary.ExternalController.ModelAccess;
 using WelriRix.Language;
 
 namespace WelriRix

@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using GartarioWCFLibrary.Model;
-using WelriRix.Converters;
 using WelriRix.Language;
 
 namespace WelriRix

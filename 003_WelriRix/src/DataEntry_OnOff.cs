@@ -7,8 +7,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using GartarioWCFLibrary.Model;
 using WelriRix.Language;
-using WelriRix.LogUp;
-using WelriRix.Util;
 
 namespace WelriRix
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Threading;
 using GartarioWCFLibrary.Model;
 using WelriRix.Language;
-using WelriRix.Util;
 
 namespace WelriRix
 {

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using GartarioWCFLibrary.Model;
 using WelriRix.Language;
-using WelriRix.LogUp;
 using WelriRix.Util;
 using System.Printing;
 using System.Runtime.Remoting;

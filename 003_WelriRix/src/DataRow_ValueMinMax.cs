@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using WelriRix.Language;
 using GartarioWCFLibrary.Model;
-using GartarioWCFLibrary.Log;
 
 
 namespace WelriRix

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using AvalonDock;
 using GartarioWCFLibrary.ExternalController;
-using GartarioWCFLibrary.ExternalController.WCFParameterService;
 using System.Threading;
 using System.ComponentModel;
 using System;

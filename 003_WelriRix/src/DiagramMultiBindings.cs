@@ -27,7 +27,7 @@ namespace WelriRix
         /// Both oLink and oParam are dereferenced without checks, so a null argument throws
         /// NullReferenceException.
         /// </summary>
-        public object getBindingByLink(Link oLink, Param oParam)
+        public System.Windows.Data.BindingBase getBindingByLink(Link oLink, Param oParam)
         {
             string compareString = buildCompareStringFromLink(oLink);
             // Hashtable compares string keys by exact, case-sensitive equality. A key must match

@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using GartarioWCFLibrary.Model;
 using WelriRix.Language;
 using Visiblox.Charts;
-using GartarioWCFLibrary.Logging;
 
 namespace WelriRix
 {
@@ -90,7 +89,7 @@ namespace WelriRix
 
             //Bindings.
             Param oParam = App.MyModelAccess.GetParam(((SubDevice)m_oImageTreeViewItemSD.Content).strLocation, m_oLink);
-            string strParamUnit = oParam.oProperty.oUnit;
+            string strParamUnit = oParam.oProperty.oUnit.ToString();
 
             //Call the MultiBinding.
             SetLabelBinding(
@@ -159,7 +158,7 @@ namespace WelriRix
 
             //Bindings.
             Param oParam = App.MyModelAccess.GetParam(((SubDevice)m_oImageTreeViewItemSD.Content).strLocation, m_oLink);
-            string strParamUnit = oParam.oProperty.oUnit;
+            string strParamUnit = oParam.oProperty.oUnit.ToString();
 
             //Call the MultiBinding.
             SetLabelBinding(

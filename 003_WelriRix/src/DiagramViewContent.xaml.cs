@@ -1,24 +1,16 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using GartarioWCFLibrary.ExternalController.ModelAccess;
 using GartarioWCFLibrary.Model;
 using WelriRix.Language;
-using WelriRix.Service;
-using WelriRix.Unit3DUtilities.Checksum;
 using System.Windows.Input;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using GartarioWCFLibrary.PluginUtilities;
 using AvalonDock;
 using System.Security.Cryptography;
-using WelriRix.Unit3DUtilities.Upgrade;
-using GartarioWCFLibrary.ExceptionHandling;
-using WelriRix.Error;
 using GartarioWCFLibrary;
-using GartarioWCFLibrary.SyncArCHiVeController.SyncArCHiVeModel;
 using Visiblox.Charts;
 using System.Windows.Media.Effects;
 

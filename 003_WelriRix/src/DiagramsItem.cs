@@ -3,7 +3,7 @@ using System.ComponentModel;
 
 namespace WelriRix
 {
-    public class DiagramsItem : INotifyPropertyChanged
+    public partial class DiagramsItem : INotifyPropertyChanged
     {
         private string m_strName;
         private List<UnitSelectorItem> m_listContent;

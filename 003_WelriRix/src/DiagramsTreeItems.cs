@@ -7,14 +7,14 @@ namespace WelriRix
     /// <summary>
     /// Tree item data representing a RootItem.
     /// </summary>
-    public class RootItem
+    public partial class RootItem
     {
     }
 
     /// <summary>
     /// Tree item data representing a DiagramsItem.
     /// </summary>
-    public class DiagramsItem
+    public partial class DiagramsItem
     {
         
     }
@@ -47,7 +47,7 @@ namespace WelriRix
     /// <summary>
     /// Tree item data representing an UnitItem.
     /// </summary>
-    public class UnitItem
+    public partial class UnitItem
     {
 
     }

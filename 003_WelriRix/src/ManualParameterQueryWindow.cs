@@ -10,7 +10,6 @@ using System.Windows.Data;
 using System.Windows.Media;
 using WelriRix.Util;
 using GartarioWCFLibrary.Model;
-using GartarioWCFLibrary.Model.Util;
 
 namespace WelriRix
 {

@@ -15,7 +15,6 @@ using System.Windows.Media;
 using GartarioWCFLibrary.Model;
 
 using WelriRix.Language;
-using WelriRix.GUIMainCommon;
 
 namespace WelriRix
 {

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
-using GartarioWCFLibrary.ExternalController.ModelAccess;
+using static GartarioWCFLibrary.ExternalController.ModelAccess;
 using GartarioWCFLibrary.Model;
 using System.ComponentModel;
 using AvalonDock;

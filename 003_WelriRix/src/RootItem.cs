@@ -3,7 +3,7 @@ using System.ComponentModel;
 
 namespace WelriRix
 {
-    public class RootItem : INotifyPropertyChanged
+    public partial class RootItem : INotifyPropertyChanged
     {
         private string m_strName;
         private List<DiagramsItem> m_listContent;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using WelriRix.Language;
-using WelriRix.Properties;
 
 namespace WelriRix
 {

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using GartarioWCFLibrary.Model;
-using UtilF = WelriRix.UtilFunctions;
 
 namespace WelriRix
 {

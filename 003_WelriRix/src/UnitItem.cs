@@ -2,7 +2,7 @@ using System.ComponentModel;
 
 namespace WelriRix
 {
-    public class UnitItem : INotifyPropertyChanged
+    public partial class UnitItem : INotifyPropertyChanged
     {
         private string m_strName;
 

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Data;
-using WPFClient;
 using System.ComponentModel;
 using System.Threading;
 using System.Windows.Threading;
@@ -414,6 +413,7 @@ namespace WelriRix
 
         private void ParameterTransferCancelButton_Click(object sender, RoutedEventArgs e)
         {
+            Close();
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using System.Management;
 using System.Reflection;
 using System.Threading;
 using GartarioServiceLibrary.Distribution;
-using GartarioServiceLibrary.Communication;
 using GartarioServiceLibrary.Data;
 using GartarioServiceLibrary.HelperClass;
 using System.Net;

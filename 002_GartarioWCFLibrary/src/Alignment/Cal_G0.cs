@@ -556,11 +556,10 @@ namespace GartarioWCFLibrary.Alignment
 
             fActualValue = HelperClass.DataType.GetF32(oReturnReadParam.m_ulValue);
 
-            // Failures here return the relative-tolerance codes even though the check is absolute.
             oReturnCode = this.CheckToleranceAbs(fAT, fActualValue, dStartMaxAbs);
 
             if (HelperClass.Helper.IsError(oReturnCode))
-				return Model.ReturnCode.IOSignalToHiRelStart;
+				return Model.ReturnCode.IOSignalToHiAbsStart;
 
             // The offset is reference minus reading. For example, a reference of 25.0 and a
             // reading of 23.5 give +1.5.
@@ -589,7 +588,7 @@ namespace GartarioWCFLibrary.Alignment
             oReturnCode = this.CheckToleranceAbs(fAT, fActualValue, dEndMaxAbs);
 
             if (HelperClass.Helper.IsError(oReturnCode))
-				return Model.ReturnCode.IOSignalToHiRelEnd;
+				return Model.ReturnCode.IOSignalToHiAbsEnd;
 
             return Model.ReturnCode.OK;
         }

@@ -184,7 +184,7 @@ namespace GartarioWCFLibrary.ExternalController
         {
             // A throwaway instance made with false avoids taking over the static model change
             // delegate.
-            return (System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(new ModelAccess().GetType()).Location) + "\\GartarioWCFLibrary.dll.config");
+            return (System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(new ModelAccess(false).GetType()).Location) + "\\GartarioWCFLibrary.dll.config");
         }
 
 		/// <summary>

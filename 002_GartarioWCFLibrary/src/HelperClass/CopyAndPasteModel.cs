@@ -208,7 +208,7 @@ namespace GartarioWCFLibrary.HelperClass
                         SubDevice oSDCompare = AllData.m_oLocationList.GetSubDevice(strLocation, oLink);
                         if (oSDCompare == null)
                         {
-                            s_listTransmitToError.Add(new TransmitToError(ReturnCode.UNKNOWN, new Link(), "", ""));
+                            s_listTransmitToError.Add(new TransmitToError(ReturnCode.Unknown_SubDevice, new Link(), "", ""));
                             oRC = ReturnCode.Unknown_SubDevice;
                             goto Ende;
                         }
@@ -626,7 +626,7 @@ namespace GartarioWCFLibrary.HelperClass
         /// <returns></returns>
         private static ReturnCode CheckTransmitToGSD(GroupSubDevice oSource, GroupSubDevice oDestination, bool bCheckSameHardware = true)
         {
-            if (oSource.oLink.uc1GroupSubDeviceID != oSource.oLink.uc1GroupSubDeviceID)
+            if (oSource.oLink.uc1GroupSubDeviceID != oDestination.oLink.uc1GroupSubDeviceID)
             {
                 return ReturnCode.NotSame_Type;
             }
@@ -691,7 +691,7 @@ namespace GartarioWCFLibrary.HelperClass
         /// <returns></returns>
         private static ReturnCode CheckTransmitToSD(SubDevice oSource, SubDevice oDestination, bool bCheckSameHardware = true)
         {
-            if (oSource.oLink.uc1GroupSubDeviceID != oSource.oLink.uc1GroupSubDeviceID)
+            if (oSource.oLink.uc1GroupSubDeviceID != oDestination.oLink.uc1GroupSubDeviceID)
             {
                 return ReturnCode.NotSame_Type;
             }
@@ -730,7 +730,7 @@ namespace GartarioWCFLibrary.HelperClass
 
         private static ReturnCode CheckTransmitToGPA(GroupParamAssembly oSource, GroupParamAssembly oDestination)
         {
-            if (oSource.oLink.uc1GroupSubDeviceID != oSource.oLink.uc1GroupSubDeviceID || oSource.oLink.uc3GroupParamAssemblyID != oSource.oLink.uc3GroupParamAssemblyID)
+            if (oSource.oLink.uc1GroupSubDeviceID != oDestination.oLink.uc1GroupSubDeviceID || oSource.oLink.uc3GroupParamAssemblyID != oDestination.oLink.uc3GroupParamAssemblyID)
             {
                 return ReturnCode.NotSame_Type;
             }
@@ -754,8 +754,8 @@ namespace GartarioWCFLibrary.HelperClass
 
         private static ReturnCode CheckTransmitToPA(ParamAssembly oSource, ParamAssembly oDestination)
         {
-            if (oSource.oLink.uc1GroupSubDeviceID != oSource.oLink.uc1GroupSubDeviceID ||
-                oSource.oLink.uc3GroupParamAssemblyID != oSource.oLink.uc3GroupParamAssemblyID)
+            if (oSource.oLink.uc1GroupSubDeviceID != oDestination.oLink.uc1GroupSubDeviceID ||
+                oSource.oLink.uc3GroupParamAssemblyID != oDestination.oLink.uc3GroupParamAssemblyID)
             {
                 return ReturnCode.NotSame_Type;
             }
@@ -783,9 +783,9 @@ namespace GartarioWCFLibrary.HelperClass
         {
             ModelAccess oCC = new ModelAccess(false);
 
-            if (oSource.oLink.uc1GroupSubDeviceID != oSource.oLink.uc1GroupSubDeviceID ||
-                oSource.oLink.uc3GroupParamAssemblyID != oSource.oLink.uc3GroupParamAssemblyID ||
-                oSource.oLink.uc5ParamID != oSource.oLink.uc5ParamID)
+            if (oSource.oLink.uc1GroupSubDeviceID != oDestination.oLink.uc1GroupSubDeviceID ||
+                oSource.oLink.uc3GroupParamAssemblyID != oDestination.oLink.uc3GroupParamAssemblyID ||
+                oSource.oLink.uc5ParamID != oDestination.oLink.uc5ParamID)
             {
                 return ReturnCode.NotSame_Type;
             }

@@ -253,7 +253,9 @@ namespace GartarioWCFLibrary.InternalAccess
 
         private IGartarioService m_oClient;
         private System.Configuration.Configuration m_oConfiguration;
-        private System.ServiceModel.Configuration.ConfigurationDuplexChannelFactory<IGartarioService> m_oChannelFactory;
+        // Typed by its base class: Mono has no ConfigurationDuplexChannelFactory, and a field of that
+        // type would keep this class (and ThreadConnection, which names it) from loading at all.
+        private System.ServiceModel.DuplexChannelFactory<IGartarioService> m_oChannelFactory;
         private string m_strPathConfig;
 
         //setup
@@ -284,7 +286,7 @@ namespace GartarioWCFLibrary.InternalAccess
             m_oGartarioServiceCallback = null;
             // The path is fixed per assembly location, so all instances write and delete the same
             // file.
-            m_strPathConfig = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(new GartarioWCFLibrary.ExternalController.ModelAccess().GetType()).Location) + "\\GartarioWCFLibrary.dll.config";
+            m_strPathConfig = System.IO.Path.GetDirectoryName(Assembly.GetAssembly(new GartarioWCFLibrary.ExternalController.ModelAccess(false).GetType()).Location) + "\\GartarioWCFLibrary.dll.config";
         }
 
         //Destructor

@@ -190,7 +190,7 @@ namespace GartarioWCFLibrary.Model
                 m_aulMaxValue[count] = 1;
                 m_afMinValue[count] = 0;
                 m_afMaxValue[count] = 1;
-                m_abFirstValue[count] = false;
+                m_abFirstValue[count] = true;
             }
 
             m_listParamSetEntry = new List<ParamSetEntry>();
@@ -273,7 +273,7 @@ namespace GartarioWCFLibrary.Model
                     m_aulMaxValue[count] = 1;
                     m_afMinValue[count] = 0;
                     m_afMaxValue[count] = 1;
-                    m_abFirstValue[count] = false;
+                    m_abFirstValue[count] = true;
                 }
             }
             else if (m_aulMinValue.Count() != oInfo.aulValue.Count())

@@ -341,7 +341,7 @@ namespace GartarioWCFLibrary.Model
         public void FirmwareChangedNoDevice()
         {
             // Marks the update as failed; ProgressClear later accepts this state.
-            m_oRC_Progress = GartarioWCFLibrary.GartarioServiceReference.ReturnCode.FirmwareError;
+            m_oRC_Progress = ReturnCode.FirmwareError;
             if (m_eFirmwareChanged != null)
             {
                 FirmwareEventArgs eEvent = new FirmwareEventArgs("FirmwareProgressChanged");

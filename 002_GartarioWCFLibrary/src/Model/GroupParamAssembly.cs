@@ -4,7 +4,6 @@ using System.Linq;
 
 using GartarioWCFLibrary.GartarioServiceReference;
 using GartarioWCFLibrary.HelperClass;
-using GartarioWCFLibrary.AWCF;
 
 namespace GartarioWCFLibrary.Model
 {

@@ -9,9 +9,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Data;
 using System.Xml.Linq;
-using EnvDTE;
 using GartarioWCFLibrary.ExternalController;
-using GartarioWCFLibrary.SystemController;
 
 
 namespace WelriRix.Language {

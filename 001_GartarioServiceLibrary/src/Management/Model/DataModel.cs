@@ -260,10 +260,10 @@ namespace GartarioServiceLibrary.Management.Model
             m_ulIDBlockAdr = Helper.GetLongFromArray(aucData, 0);
             m_unIDBlockLength = Helper.GetIntFromArray(aucData, 4 * 2 * 1);
 
-            m_ulBootBlockAdr = Helper.GetLongFromArray(aucData, (uint)4 * 2 * 1 + 4 * 1);
+            m_ulBootBlockAdr = Helper.GetLongFromArray(aucData, 4 * 2 * 1 + 4 * 1);
             m_unBootBlockLength = Helper.GetIntFromArray(aucData, 4 * 3 * 1 + 4 * 2 * 1);
 
-            m_ulProgramBlockAdr = Helper.GetLongFromArray(aucData, (uint)4 * 3 * 2);
+            m_ulProgramBlockAdr = Helper.GetLongFromArray(aucData, 4 * 3 * 2);
             m_unProgramBlockLength = Helper.GetIntFromArray(aucData, 4 * 3 * 2 + 4 * 2 * 1);
 
             return true;

@@ -85,7 +85,7 @@ namespace GartarioServiceLibrary.Service.WCF
 
             m_strPortName = strPortName;
 
-            m_unFileSize = aucData.GetIntFromArray(0);
+            m_unFileSize = Helper.GetIntFromArray(aucData, 0);
 
             m_aucFileBuffer = null;
             m_oMemoryStream = new MemoryStream();
@@ -183,7 +183,7 @@ namespace GartarioServiceLibrary.Service.WCF
                 return ReturnCode.OrderDataLength;
             }
 
-            uint unCRC = aucData.GetIntFromArray(0);
+            uint unCRC = Helper.GetIntFromArray(aucData, 0);
 
             m_aucFileBuffer = m_oMemoryStream.ToArray();
 

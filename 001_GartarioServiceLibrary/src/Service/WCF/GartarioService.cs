@@ -337,13 +337,11 @@ namespace GartarioServiceLibrary.Service.WCF
                         break;
 
                     case OrderCode.VirtualCanOpen:
-                        // Index 0 is passed as an int and indices 3 and 4 as bytes, so aucLink
-                        // needs at least five bytes.
-                        oRC = Server.s_oPortList.VirtualCanOpen(strPortName, (int)(aucLink[0]), aucLink[3], aucLink[4]);
+                        oRC = Server.s_oPortList.VirtualCanOpen(strPortName, aucLink[0], aucLink[3], aucLink[4]);
                         break;
 
                     case OrderCode.VirtualOpen:
-                        oRC = Server.s_oPortList.VirtualOpen(strPortName, (int)(aucLink[0]), aucLink[3], aucLink[4]);
+                        oRC = Server.s_oPortList.VirtualOpen(strPortName, aucLink[0], aucLink[3], aucLink[4]);
                         break;
 
                     case OrderCode.VirtualClose:

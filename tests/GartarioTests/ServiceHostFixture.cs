@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Threading;
+using GartarioServiceLibrary.Data;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GartarioTests
+{
+    /// <summary>
+    /// Starts GartarioServiceLibrary.exe under mono as the README does and ends it by its id
+    /// </summary>
+    public class ServiceHostFixture : IDisposable
+    {
+        public static readonly string s_strRoot = FindRoot();
+        private Process m_oProcess;
+
+        public ServiceHostFixture()
+        {
+            string strExe = Path.Combine(s_strRoot, "001_GartarioServiceLibrary", "bin", BuildConfiguration(), "net48", "GartarioServiceLibrary.exe");
+            m_oProcess = StartMono(strExe);
+            WaitForPort(8550);
+        }
+
+        public static string BuildConfiguration()
+        {
+            return AppDomain.CurrentDomain.BaseDirectory.Contains(Path.DirectorySeparatorChar + "Release" + Path.DirectorySeparatorChar) ? "Release" : "Debug";
+        }
+
+        public static Process StartMono(string strExe, string strArguments = "")
+        {
+            ProcessStartInfo oInfo = new ProcessStartInfo("mono", "\"" + strExe + "\" " + strArguments);
+            oInfo.UseShellExecute = false;
+            oInfo.RedirectStandardOutput = true;
+            oInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
+            Process oProcess = Process.Start(oInfo);
+            oProcess.BeginOutputReadLine();
+            return oProcess;
+        }
+
+        public static void WaitForPort(int nPort)
+        {
+            for (int ii = 0; ii < 100; ii++)
+            {
+                try
+                {
+                    using (TcpClient oClient = new TcpClient("127.0.0.1", nPort))
+                    {
+                        return;
+                    }
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+            throw new TimeoutException("port " + nPort + " does not open");
+        }
+
+        private static string FindRoot()
+        {
+            DirectoryInfo oDir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            while (oDir != null && !File.Exists(Path.Combine(oDir.FullName, "Gartario.slnx")))
+            {
+                oDir = oDir.Parent;
+            }
+            return oDir.FullName;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                m_oProcess.Kill();
+                m_oProcess.WaitForExit(5000);
+            }
+            catch (InvalidOperationException)
+            {
+            }
+        }
+    }
+
+    [CollectionDefinition("Service")]
+    public class ServiceCollection : ICollectionFixture<ServiceHostFixture>
+    {
+    }
+
+    /// <summary>
+    /// A WCF session as a client opens it, with the callbacks it receives
+    /// </summary>
+    [CallbackBehavior(ConcurrencyMode = ConcurrencyMode.Reentrant, UseSynchronizationContext = false)]
+    public class ServiceSession : IGartarioServiceCallback, IDisposable
+    {
+        public readonly List<Information> m_listInformation = new List<Information>();
+        public readonly IGartarioService m_oService;
+        private DuplexChannelFactory<IGartarioService> m_oFactory;
+
+        public ServiceSession()
+        {
+            NetTcpBinding oBinding = new NetTcpBinding(SecurityMode.None);
+            oBinding.MaxReceivedMessageSize = 1048576;
+            m_oFactory = new DuplexChannelFactory<IGartarioService>(new InstanceContext(this), oBinding, new EndpointAddress("net.tcp://localhost:8550/GartarioServiceLibrary"));
+            m_oService = m_oFactory.CreateChannel();
+        }
+
+        public void NewInfo(Information oInformation)
+        {
+            lock (m_listInformation)
+            {
+                m_listInformation.Add(oInformation);
+            }
+        }
+
+        /// <summary>
+        /// Waits until an Information fits, and returns it (null after the timeout)
+        /// </summary>
+        public Information WaitFor(Predicate<Information> oMatch, int nTimeoutMs = 20000)
+        {
+            Stopwatch oWatch = Stopwatch.StartNew();
+            while (oWatch.ElapsedMilliseconds < nTimeoutMs)
+            {
+                lock (m_listInformation)
+                {
+                    Information oFound = m_listInformation.Find(oMatch);
+                    if (oFound != null)
+                    {
+                        return oFound;
+                    }
+                }
+                Thread.Sleep(50);
+            }
+            return null;
+        }
+
+        public void Dispose()
+        {
+            try
+            {
+                ((ICommunicationObject)m_oService).Close();
+                m_oFactory.Close();
+            }
+            catch (Exception)
+            {
+                m_oFactory.Abort();
+            }
+        }
+    }
+}
