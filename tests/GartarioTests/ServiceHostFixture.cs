@@ -13,18 +13,25 @@ using Xunit;
 namespace GartarioTests
 {
     /// <summary>
-    /// Starts GartarioServiceLibrary.exe under mono as the README does and ends it by its id
+    /// Starts GartarioServiceLibrary.exe and the Ethernet device stand-in (127.0.0.1:8552) under
+    /// mono as the README does, both with a fresh device state, and ends them by their ids
     /// </summary>
     public class ServiceHostFixture : IDisposable
     {
         public static readonly string s_strRoot = FindRoot();
+        public readonly string m_strStateDir = Path.Combine(Path.GetTempPath(), "GartarioTests_" + Guid.NewGuid().ToString("N"));
         private Process m_oProcess;
+        private Process m_oDevice;
 
         public ServiceHostFixture()
         {
+            Directory.CreateDirectory(m_strStateDir);
+            Environment.SetEnvironmentVariable("GARTARIO_DEVICE_STATE", m_strStateDir);
             string strExe = Path.Combine(s_strRoot, "001_GartarioServiceLibrary", "bin", BuildConfiguration(), "net48", "GartarioServiceLibrary.exe");
             m_oProcess = StartMono(strExe);
+            m_oDevice = StartMono(Path.Combine(s_strRoot, "stubs", "DeviceStandIn", "bin", BuildConfiguration(), "net48", "DeviceStandIn.exe"), "--tcp");
             WaitForPort(8550);
+            WaitForPort(8552);
         }
 
         public static string BuildConfiguration()
@@ -74,13 +81,16 @@ namespace GartarioTests
 
         public void Dispose()
         {
-            try
+            foreach (Process oProcess in new Process[] { m_oProcess, m_oDevice })
             {
-                m_oProcess.Kill();
-                m_oProcess.WaitForExit(5000);
-            }
-            catch (InvalidOperationException)
-            {
+                try
+                {
+                    oProcess.Kill();
+                    oProcess.WaitForExit(5000);
+                }
+                catch (InvalidOperationException)
+                {
+                }
             }
         }
     }
@@ -139,15 +149,10 @@ namespace GartarioTests
 
         public void Dispose()
         {
-            try
-            {
-                ((ICommunicationObject)m_oService).Close();
-                m_oFactory.Close();
-            }
-            catch (Exception)
-            {
-                m_oFactory.Abort();
-            }
+            // Mono's net.tcp duplex session does not finish a Close (it times out after a minute),
+            // so the session is aborted; the service ends it the same way
+            ((ICommunicationObject)m_oService).Abort();
+            m_oFactory.Abort();
         }
     }
 }
