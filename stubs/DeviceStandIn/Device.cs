@@ -321,9 +321,10 @@ namespace DeviceStandIn
             {
                 return Bootloader((FC)ucFC, aucData, out aucOut);
             }
-            if (m_bBootMode && (ucFC != (byte)FC.READ_CHANGE_STATE) && (ucFC != (byte)FC.ClearChangeState))
+            if (m_bBootMode && (ucFC != (byte)FC.READ_CHANGE_STATE) && (ucFC != (byte)FC.ClearChangeState) && (ucFC != (byte)FC.CommandStatus))
             {
-                // only the bootloader runs; the change state tells the service to read the device again
+                // only the bootloader runs; the change state tells the service to read the device
+                // again, and the command status ends the service's wait after START_BOOTLOADER
                 return c_ucFC;
             }
             if ((ucFC >= (byte)FC.SAVE_CUSTOMER) && (ucFC <= (byte)FC.START_HW_TEST))
@@ -695,7 +696,10 @@ namespace DeviceStandIn
         /// <summary>
         /// What the device does by itself, once per elapsed second: the clock runs, the operating
         /// seconds count, energy grows while the regulator is on, the temperature moves, and every
-        /// 10 operating seconds instance 0 logs an entry. Changed values set the Param bit.
+        /// 10 operating seconds instance 0 logs an entry, which sets the DataLogger and Param bits.
+        /// The actual values change without a Param bit: the service polls them by itself on real
+        /// ports, and each Param bit costs every client a refresh message (Mono's net.tcp client
+        /// takes at most about 20 messages a second).
         /// </summary>
         private void Tick()
         {
@@ -730,11 +734,10 @@ namespace DeviceStandIn
                             m_unLoggerFirst = m_unLoggerLast - c_unLoggerKeep + 1;
                         }
                         bLogged = true;
-                        oSD.m_ucChangeState |= c_ucDataLogger;
+                        oSD.m_ucChangeState |= c_ucDataLogger | c_ucParam;
                     }
                 }
                 oSD.GetParam(c_ucActual, 0, c_ucTemperature).m_unValue = (uint)(bRegulator ? 400 : 215) + (oOpSeconds.m_unValue % 7);
-                oSD.m_ucChangeState |= c_ucParam;
             }
             if (bLogged)
             {

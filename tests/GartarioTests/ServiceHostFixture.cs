@@ -110,11 +110,11 @@ namespace GartarioTests
         public readonly IGartarioService m_oService;
         private DuplexChannelFactory<IGartarioService> m_oFactory;
 
-        public ServiceSession()
+        public ServiceSession(string strAddress = "net.tcp://localhost:8550/GartarioServiceLibrary")
         {
             NetTcpBinding oBinding = new NetTcpBinding(SecurityMode.None);
             oBinding.MaxReceivedMessageSize = 1048576;
-            m_oFactory = new DuplexChannelFactory<IGartarioService>(new InstanceContext(this), oBinding, new EndpointAddress("net.tcp://localhost:8550/GartarioServiceLibrary"));
+            m_oFactory = new DuplexChannelFactory<IGartarioService>(new InstanceContext(this), oBinding, new EndpointAddress(strAddress));
             m_oService = m_oFactory.CreateChannel();
         }
 

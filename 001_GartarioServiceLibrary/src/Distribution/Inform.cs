@@ -64,7 +64,12 @@ namespace GartarioServiceLibrary.Data
             Add(InformationTyp.AddGroupSubDevice, strPortName, new Link(oGSD.ucGroupSubDeviceID), oInfo, oPublisher);
             foreach (SubDevice oSD in oGSD.listSubDevice)
             {
-                InformAddSubDevice(strPortName, oSD, oPublisher);
+                // a sub-device not read yet (no FCs, no device number) is announced once it is read
+                // (PortReadCyclic.ReadNewSubDevice), which sends no RemoveSubDevice for it before
+                if ((oSD.aoFC.Length > 0) && (oSD.aucDeviceNumber.Length > 0))
+                {
+                    InformAddSubDevice(strPortName, oSD, oPublisher);
+                }
             }
         }
 

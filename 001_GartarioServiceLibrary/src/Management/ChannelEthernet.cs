@@ -21,10 +21,10 @@ namespace GartarioServiceLibrary.Management
         /// </summary>
         private const int MAX_ErrorCounter = 3;     // max. Fehlerzähler auf dem Port
         /// <summary>
-        /// With zero, Open fails whenever m_nRestoreCounter is 0 or more, and Restore never retries
-        /// locally but always calls Remove.
+        /// One reopen after a good reply: the Close/Open of a restart into or out of the bootloader,
+        /// or one local Restore before Remove.
         /// </summary>
-        private const int MAX_RestoreCounter = 0;   // max. Anzahl des Restore Versuches
+        private const int MAX_RestoreCounter = 1;   // max. Anzahl des Restore Versuches
 
         private TcpClient m_oClientSocket;          // ClientSocket
         private NetworkStream m_oServerStream;      // bereits ermitteltest Netzwork
@@ -152,7 +152,6 @@ namespace GartarioServiceLibrary.Management
         {
             m_nErrorCounter = 0;
 
-            // Never true while MAX_RestoreCounter is 0, so every restore ends in Remove.
             if (m_nRestoreCounter < MAX_RestoreCounter) // nur so oft probieren
             {
                 Close();

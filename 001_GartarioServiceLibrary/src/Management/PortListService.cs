@@ -264,10 +264,9 @@ namespace GartarioServiceLibrary.Management
                     {
                         if (ucListDevice == ucDevice || ucListDevice == 255)
                         {
-                            strPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
                             // CodeBase is a file URI, so it is turned into a local path before
                             // file names are appended.
-                            strPath = new Uri(strPath).LocalPath;
+                            strPath = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().GetName().CodeBase).LocalPath);
                             if (ucVersion <= 1)
                             {
                                 strPath += "\\Resources\\" + oVirtualDevice.strFileName + ".exe";

@@ -515,10 +515,9 @@ namespace GartarioWCFLibrary.ExternalController
                 {
                     if (s_oConnection != null)
                     {
+                        // The server's result code is passed on, so CheckReturnCode below can
+                        // react to a lost connection.
                         oRetValue = s_oConnection.ReadParam(strLocation, oLink);
-                        // Once a connected read returns, its result is always reported as OK. Only
-                        // a missing connection gives an error here.
-                        oRetValue.m_unRC = (uint)ReturnCode.OK;
                     }
                     else
                     {
@@ -1773,7 +1772,7 @@ namespace GartarioWCFLibrary.ExternalController
         /// <returns>ReturnCode</returns>
         public ReturnCode Reset(String strLocation, Link oLink)
         {
-            return(s_oConnection.SendFunctionCode(strLocation, oLink, FC.RESET));
+            return (SendFunctionCode(strLocation, oLink, FC.RESET));
         }
 
         /// <summary>

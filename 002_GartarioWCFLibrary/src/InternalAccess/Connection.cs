@@ -712,7 +712,9 @@ namespace GartarioWCFLibrary.InternalAccess
                     {
                         try
                         {
-                            m_oClient.Close();
+                            // A short timeout: Mono's duplex channel never finishes a Close and
+                            // would wait the whole default timeout (1 min) before the Abort below
+                            ((System.ServiceModel.ICommunicationObject)m_oClient).Close(TimeSpan.FromSeconds(1));
                         }
                         catch (Exception e)
                         {

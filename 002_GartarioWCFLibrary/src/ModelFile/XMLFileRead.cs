@@ -59,8 +59,8 @@ namespace GartarioWCFLibrary.ModelFile
                 //Access to STG_X denied.
                 else if (Marshal.GetHRForException(oP_Ex) == -2147024891)
                 {
-                    // The file is reopened read-only after access is denied, but the load still
-                    // ends with an exception result either way.
+                    // The file is reopened read-only after access is denied, and the load goes on
+                    // with that stream.
                     try
                     {
                         oFileStream = new System.IO.FileStream(strFilePath, System.IO.FileMode.Open, System.IO.FileAccess.Read);
@@ -70,11 +70,12 @@ namespace GartarioWCFLibrary.ModelFile
                         Helper.ConsoleWriteLine("Exception XMLFileRead.ReadDeviceFromXML: " + oE_Ex.Message);
                         return ReturnCode.Exception;
                     }
-                    Helper.ConsoleWriteLine("Exception XMLFileRead.ReadDeviceFromXML: " + oP_Ex.Message);
-                    return ReturnCode.Exception;
                 }
                 Helper.ConsoleWriteLine("Exception XMLFileRead.ReadDeviceFromXML: " + oP_Ex.Message);
-				return ReturnCode.Exception;
+                if (oFileStream == null)
+                {
+                    return ReturnCode.Exception;
+                }
 			}
 			// ReadXML fills m_oXElement and m_oXDocument from the stream; a null root means the
 			// file could not be parsed, and the stream stays open in that case.

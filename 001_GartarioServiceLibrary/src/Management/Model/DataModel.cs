@@ -241,6 +241,25 @@ namespace GartarioServiceLibrary.Management.Model
             m_unFirmwareID = uint.MaxValue;
         }
 
+        /// <summary>
+        /// The same firmware: same ID, layout, state and dates (a fresh read is compared with the
+        /// record to tell whether the firmware changed)
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            Firmware oFirmware = obj as Firmware;
+            return (oFirmware != null) && (m_unFirmwareID == oFirmware.m_unFirmwareID)
+                && (m_ulIDBlockAdr == oFirmware.m_ulIDBlockAdr) && (m_unIDBlockLength == oFirmware.m_unIDBlockLength)
+                && (m_ulBootBlockAdr == oFirmware.m_ulBootBlockAdr) && (m_unBootBlockLength == oFirmware.m_unBootBlockLength)
+                && (m_ulProgramBlockAdr == oFirmware.m_ulProgramBlockAdr) && (m_unProgramBlockLength == oFirmware.m_unProgramBlockLength)
+                && (m_oFirmwareState == oFirmware.m_oFirmwareState) && (m_oDateTime == oFirmware.m_oDateTime) && (m_oDateTimeBL == oFirmware.m_oDateTimeBL);
+        }
+
+        public override int GetHashCode()
+        {
+            return (int)m_unFirmwareID ^ m_oDateTime.GetHashCode();
+        }
+
         public void SetId(uint unID)
         {
             m_unFirmwareID = unID;
@@ -447,13 +466,14 @@ namespace GartarioServiceLibrary.Management.Model
 
 
         /// <summary>
-        /// The instance level of the added assembly's link is set to 0xFF before the comparison.
-        /// Because oLink returns a copy, the assembly itself is unchanged.
+        /// Only an assembly of this group is added: a copy of its link with the instance level set
+        /// to 0xFF must equal the group's link. The assembly itself is unchanged.
         /// </summary>
         internal void AddParamAssembly(ParamAssembly oPA)
         {
-            oPA.oLink.uc4ParamAssemblyInstance = 0xFF;
-            if (!oLink.Equals(m_oLink))
+            Link oLinkPA = oPA.oLink;
+            oLinkPA.uc4ParamAssemblyInstance = 0xFF;
+            if (!oLinkPA.Equals(m_oLink))
             {
                 return;
             }
