@@ -402,33 +402,46 @@ namespace GartarioTests
             Assert.Equal((uint)ReturnCode.OK, m_oService.DoOrder(c_strPort, null, (byte)OrderCode.VirtualClose));
         }
 
-        [Fact]
-        public void FirmwareUpdateFromAnIntelHexFile()
+        [Theory]
+        [InlineData("\\tmp\\x\\fw.gartario", 45)]                    // Virtual_L101: restarts its process
+        [InlineData(c_strEthernet, 46)]                                // the TCP stand-in: the service reconnects
+        public void FirmwareUpdateFromAnIntelHexFile(string strPort, byte ucHundredths)
         {
-            const string c_strPort = "\\tmp\\x\\fw.gartario";
-            byte[] aucDate = { 0x07, 0xE8, 6, 1, 10, 20, 30, 45 };            // 2024-06-01 10:20:30.45
-            byte[] aucFile = HexFile(0x4C006501, aucDate);                     // the ID of Virtual_L101's firmware
-            Open(m_oService, c_strPort, new byte[] { 101, 255, 255, 1, 1 });
+            byte[] aucLink = (strPort == c_strEthernet) ? null : new byte[] { 101, 255, 255, 1, 1 };
+            byte[] aucDate = { 0x07, 0xE8, 6, 1, 10, 20, 30, ucHundredths };  // 2024-06-01 10:20:30
+            Open(m_oService, strPort, aucLink);
+            // the file must carry the device's firmware ID (another test may have changed the stand-in's)
+            InfoOther oFirmware = null;
+            lock (m_oSession.m_listInformation)
+            {
+                oFirmware = m_oSession.m_listInformation.Where(o => o.m_strPortName == strPort && (o.m_oObject as InfoOther) != null
+                    && ((InfoOther)o.m_oObject).m_unInfoOtherTyp == (uint)InfoOtherTyp.AddFirmware).Select(o => (InfoOther)o.m_oObject).LastOrDefault();
+            }
+            byte[] aucFile = HexFile(uint.Parse(oFirmware.astrData[0]), aucDate);
             byte[] aucSize = new byte[4];
             PutInt(aucSize, 0, (ulong)aucFile.Length);
-            Assert.Equal((uint)ReturnCode.OK, m_oService.DoOrder(c_strPort, aucSize, (byte)OrderCode.UpdateClear));
+            Assert.Equal((uint)ReturnCode.OK, m_oService.DoOrder(strPort, aucSize, (byte)OrderCode.UpdateClear));
             for (int nPos = 0; nPos < aucFile.Length; nPos += 1024)
             {
-                Assert.Equal((uint)ReturnCode.OK, m_oService.DoOrder(c_strPort, aucFile.Skip(nPos).Take(1024).ToArray(), (byte)OrderCode.UpdateFilePart));
+                Assert.Equal((uint)ReturnCode.OK, m_oService.DoOrder(strPort, aucFile.Skip(nPos).Take(1024).ToArray(), (byte)OrderCode.UpdateFilePart));
             }
             byte[] aucCrc = new byte[4];
             PutInt(aucCrc, 0, Crc(aucFile, 0, aucFile.Length));
-            Assert.Equal((uint)ReturnCode.OK, m_oService.DoOrder(c_strPort, aucCrc, (byte)OrderCode.UpdateStart));
+            Assert.Equal((uint)ReturnCode.OK, m_oService.DoOrder(strPort, aucCrc, (byte)OrderCode.UpdateStart));
 
             // into the bootloader, restarted after 5 s, erase, write, run, read again after 5 s
-            Wait<InfoOther>(InformationTyp.SendOtherInfos, c_strPort, null, o => o.m_unInfoOtherTyp == (uint)InfoOtherTyp.UpdateFirmware
+            Wait<InfoOther>(InformationTyp.SendOtherInfos, strPort, null, o => o.m_unInfoOtherTyp == (uint)InfoOtherTyp.UpdateFirmware
                 && o.m_unReturnCode == (uint)ReturnCode.FirmwareUpdateIsProgrammingFlash && o.aucData[0] == 99, 30000);
-            Wait<InfoOther>(InformationTyp.SendOtherInfos, c_strPort, null, o => o.m_unInfoOtherTyp == (uint)InfoOtherTyp.UpdateFirmware
+            Wait<InfoOther>(InformationTyp.SendOtherInfos, strPort, null, o => o.m_unInfoOtherTyp == (uint)InfoOtherTyp.UpdateFirmware
                 && o.m_unReturnCode == (uint)ReturnCode.FirmwareUpdateIsDone && o.aucData[0] == 100, 30000);
-            Assert.Equal((uint)ReturnCode.FirmwareUpdateIsDone, m_oService.DoOrder(c_strPort, null, (byte)OrderCode.UpdateCheckDone));
-            Wait<InfoOther>(InformationTyp.SendOtherInfos, c_strPort, null, o => o.m_unInfoOtherTyp == (uint)InfoOtherTyp.AddFirmware && o.astrData[8] == "2024.06.01 10:20:30 4500");
-            Open(m_oService, c_strPort, new byte[] { 101, 255, 255, 1, 1 });     // out of boot mode again
-            Assert.Equal((uint)ReturnCode.OK, m_oService.DoOrder(c_strPort, null, (byte)OrderCode.VirtualClose));
+            Assert.Equal((uint)ReturnCode.FirmwareUpdateIsDone, m_oService.DoOrder(strPort, null, (byte)OrderCode.UpdateCheckDone));
+            Wait<InfoOther>(InformationTyp.SendOtherInfos, strPort, null, o => o.m_unInfoOtherTyp == (uint)InfoOtherTyp.AddFirmware
+                && o.astrData[8] == "2024.06.01 10:20:30 " + (ucHundredths * 10).ToString("D3") + "0");
+            Open(m_oService, strPort, aucLink);                                 // out of boot mode again
+            if (aucLink != null)
+            {
+                Assert.Equal((uint)ReturnCode.OK, m_oService.DoOrder(strPort, null, (byte)OrderCode.VirtualClose));
+            }
         }
 
         [Fact]
@@ -482,7 +495,7 @@ namespace GartarioTests
                       Path.Combine(strResources, "Virtual_L201.exe"), true);
 
             ServiceHost oHost = new ServiceHost(typeof(GartarioService));
-            oHost.AddServiceEndpoint(typeof(IGartarioService), new NetTcpBinding(SecurityMode.None), c_strAddress);
+            oHost.AddServiceEndpoint(typeof(IGartarioService), ServiceSession.CreateBinding(), c_strAddress);
             oHost.Open();
             try
             {

@@ -112,10 +112,20 @@ namespace GartarioTests
 
         public ServiceSession(string strAddress = "net.tcp://localhost:8550/GartarioServiceLibrary")
         {
-            NetTcpBinding oBinding = new NetTcpBinding(SecurityMode.None);
-            oBinding.MaxReceivedMessageSize = 1048576;
-            m_oFactory = new DuplexChannelFactory<IGartarioService>(new InstanceContext(this), oBinding, new EndpointAddress(strAddress));
+            m_oFactory = new DuplexChannelFactory<IGartarioService>(new InstanceContext(this), CreateBinding(), new EndpointAddress(strAddress));
             m_oService = m_oFactory.CreateChannel();
+        }
+
+        /// <summary>
+        /// The binding of the service's App.config: net.tcp with text encoding
+        /// </summary>
+        public static System.ServiceModel.Channels.Binding CreateBinding()
+        {
+            System.ServiceModel.Channels.TextMessageEncodingBindingElement oEncoding = new System.ServiceModel.Channels.TextMessageEncodingBindingElement();
+            oEncoding.ReaderQuotas.MaxArrayLength = 1048576;
+            System.ServiceModel.Channels.TcpTransportBindingElement oTransport = new System.ServiceModel.Channels.TcpTransportBindingElement();
+            oTransport.MaxReceivedMessageSize = 1048576;
+            return new System.ServiceModel.Channels.CustomBinding(oEncoding, oTransport);
         }
 
         public void NewInfo(Information oInformation)
