@@ -28,10 +28,19 @@ namespace GartarioTests
             Directory.CreateDirectory(m_strStateDir);
             Environment.SetEnvironmentVariable("GARTARIO_DEVICE_STATE", m_strStateDir);
             string strExe = Path.Combine(s_strRoot, "001_GartarioServiceLibrary", "bin", BuildConfiguration(), "net48", "GartarioServiceLibrary.exe");
-            m_oProcess = StartMono(strExe);
-            m_oDevice = StartMono(Path.Combine(s_strRoot, "stubs", "DeviceStandIn", "bin", BuildConfiguration(), "net48", "DeviceStandIn.exe"), "--tcp");
-            WaitForPort(8550);
-            WaitForPort(8552);
+            try
+            {
+                m_oProcess = StartMono(strExe);
+                m_oDevice = StartMono(Path.Combine(s_strRoot, "stubs", "DeviceStandIn", "bin", BuildConfiguration(), "net48", "DeviceStandIn.exe"), "--tcp");
+                WaitForPort(8550);
+                WaitForPort(8552);
+            }
+            catch (Exception)
+            {
+                // xunit does not dispose a fixture whose constructor threw
+                Dispose();
+                throw;
+            }
         }
 
         public static string BuildConfiguration()
@@ -83,6 +92,10 @@ namespace GartarioTests
         {
             foreach (Process oProcess in new Process[] { m_oProcess, m_oDevice })
             {
+                if (oProcess == null)
+                {
+                    continue;
+                }
                 try
                 {
                     oProcess.Kill();
