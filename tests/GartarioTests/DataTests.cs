@@ -66,7 +66,7 @@ namespace GartarioTests
             FileUpdate oFileUpdate = new FileUpdate();
             Assert.Equal(ReturnCode.OK, oFileUpdate.Init("P", new byte[] { 0, 0, (byte)(aucFile.Length >> 8), (byte)aucFile.Length }));
             Assert.Equal(ReturnCode.OK, oFileUpdate.AddFilePart("P", aucFile));
-            CRC32_Firmware oCRC = new CRC32_Firmware();
+            GartarioWCFLibrary.FirmwareFile.CRC32_Firmware oCRC = new GartarioWCFLibrary.FirmwareFile.CRC32_Firmware();
             oCRC.CalcCRC(aucFile, 0, aucFile.Length);
             uint unCRC = oCRC.GetCRC();
             Assert.Equal(ReturnCode.OK, oFileUpdate.IsStreamComplete("P", new byte[] { (byte)(unCRC >> 24), (byte)(unCRC >> 16), (byte)(unCRC >> 8), (byte)unCRC }));

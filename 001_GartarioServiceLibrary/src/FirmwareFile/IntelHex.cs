@@ -4,6 +4,7 @@ namespace GartarioServiceLibrary.FirmwareFile
     using System.IO;
     using GartarioServiceLibrary.Data;
     using GartarioServiceLibrary.Management.Model;
+    using GartarioWCFLibrary.FirmwareFile;
 
     /// <summary>
     /// Builds a flat byte image of an Intel-HEX file in two passes: the first finds the address
@@ -156,7 +157,7 @@ namespace GartarioServiceLibrary.FirmwareFile
                     // At end of stream ReadLine returns null, and SetNewLine then throws, which is
                     // reported as FirmwareException.
                     strLine = m_oStreamReader.ReadLine();
-                    oReturnCode = m_oIntelHexLine.SetNewLine(strLine);
+                    oReturnCode = (ReturnCode)m_oIntelHexLine.SetNewLine(strLine);
                 }
                 catch
                 {
@@ -193,7 +194,7 @@ namespace GartarioServiceLibrary.FirmwareFile
                 return ReturnCode.FirmwareLineAddress;
             
             // Parses the boot block from the image. The firmware ID below depends on this step.
-            ReturnCode oReturnCode = m_oBootBlock.SetData(m_aucData, (ulong)m_lAddressStart);
+            ReturnCode oReturnCode = (ReturnCode)m_oBootBlock.SetData(m_aucData, (ulong)m_lAddressStart);
             if (oReturnCode != ReturnCode.OK)
                 return oReturnCode;
 

@@ -3,6 +3,7 @@ using GartarioServiceLibrary.Data;
 using GartarioServiceLibrary.FirmwareFile;
 using GartarioServiceLibrary.HelperClass;
 using GartarioServiceLibrary.Management;
+using GartarioWCFLibrary.FirmwareFile;
 
 using System;
 
