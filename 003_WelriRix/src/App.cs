@@ -65,6 +65,12 @@ namespace WelriRix
                     m_listCommandLineArgs.Add(sArg);
                 }
             }
+
+            // Each switch is set by an argument of its own name (e.g. "WelriRix.exe DeveloperVersionSwitch"),
+            // here, before the main window (StartupUri) builds its controls. DemoVersionSwitch stays ModelAccess.bDemo.
+            DeveloperVersionSwitch   = m_listCommandLineArgs.Contains(nameof(DeveloperVersionSwitch));
+            DebugVersionSwitch       = m_listCommandLineArgs.Contains(nameof(DebugVersionSwitch));
+            ShowAllParamsDebugSwitch = m_listCommandLineArgs.Contains(nameof(ShowAllParamsDebugSwitch));
         }
 
 

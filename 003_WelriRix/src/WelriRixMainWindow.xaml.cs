@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Windows;
@@ -17,12 +18,18 @@ namespace WelriRix
     /// </summary>
     public partial class WelriRixMainWindow : Window
     {
+        /// <summary>The top-level item "Files" of the port explorer tree; one node per open file beneath it</summary>
+        private ImageTreeViewItem m_oFilesItem = null;
+
         public WelriRixMainWindow()
         {
             // The language is set before the controls are built, so their texts resolve at once.
             App.MyLanguageHandler.SetLanguageResource(App.MySettings.strLanguageCode);
 
             InitializeComponent();
+
+            AddFilesItem();
+            IPAddressComboBox.ItemsSource = App.MySettings.GetIPList();
         }
 
         private void WelriRixMainWindow_Loaded(object sender, RoutedEventArgs e)
@@ -78,6 +85,31 @@ namespace WelriRix
         }
 
         #endregion connection
+
+        #region ethernet
+
+        /// <summary>
+        /// Opens the Ethernet device at the address typed or chosen in the tool bar and puts the address first
+        /// in the saved list. An empty address is refused: the server would take it for the broadcast scan.
+        /// </summary>
+        private void ToolBarOpenIPAddress_Click(object sender, RoutedEventArgs e)
+        {
+            string strIPAddress = IPAddressComboBox.Text.Trim();
+            if (strIPAddress == "")
+            {
+                Util.ListUtil.AddListItem(MessageListBox, "Enter an IP address to open", Brushes.Tomato, true);
+                return;
+            }
+
+            App.MySettings.AddIP2List(strIPAddress);
+            IPAddressComboBox.ItemsSource = App.MySettings.GetIPList();
+            IPAddressComboBox.Text = strIPAddress;
+
+            ReturnCode oRC = App.MyModelAccess.DoOrder(strIPAddress, new Link(), OrderCode.CheckIPAddress);
+            Util.ListUtil.AddListItem(MessageListBox, strIPAddress + " " + oRC.ToString(), oRC == ReturnCode.OK ? Brushes.LightGreen : Brushes.Tomato, true);
+        }
+
+        #endregion ethernet
 
         #region file
 
@@ -198,6 +230,9 @@ namespace WelriRix
                 return oParameterView.GetParent().Content as Device;
 
             ImageTreeViewItem oSelectedItem = PortExplorer.PortExplorerTreeView.SelectedItem as ImageTreeViewItem;
+            // a file node holds its Location: its device is saved
+            if (oSelectedItem != null && oSelectedItem.Content is Location && ((Location)oSelectedItem.Content).bIsFile)
+                return ((Location)oSelectedItem.Content).oDevice;
             if (oSelectedItem != null)
                 return oSelectedItem.Content as Device;
 
@@ -205,6 +240,106 @@ namespace WelriRix
         }
 
         #endregion file
+
+        #region open files
+
+        /// <summary>
+        /// Adds the item "Files" beside the server item of the port explorer, so the file nodes use its context
+        /// menus and views, and keeps it current on the same ModelChanged texts the port explorer reacts to.
+        /// </summary>
+        private void AddFilesItem()
+        {
+            m_oFilesItem = new ImageTreeViewItem(24, 24, null);
+            m_oFilesItem.Text = "Files";
+            m_oFilesItem.IsExpanded = true;
+            m_oFilesItem.Margin = new Thickness(5.0, 5.0, 0.0, 0.0);
+            PortExplorer.PortExplorerTreeView.Items.Add(m_oFilesItem);
+
+            App.MyModelAccess.ModelChanged += new EventHandler(ModelAccess_ModelChanged);
+        }
+
+        private void ModelAccess_ModelChanged(object Sender, EventArgs oEventArgs)
+        {
+            GartarioWCFLibrary.ExternalController.ModelAccess.MyEventArgs oMyEventArgs = oEventArgs as GartarioWCFLibrary.ExternalController.ModelAccess.MyEventArgs;
+            if (oMyEventArgs.strInfo == "Disconnect from Server" || oMyEventArgs.strInfo == "Port added" || oMyEventArgs.strInfo == "Port removed" || oMyEventArgs.strInfo == "Device refreshed" || oMyEventArgs.strInfo == "SubDevice refreshed" || oMyEventArgs.strInfo == "SubDevice Clear Flags changed")
+            {
+                // BeginInvoke: the thread that raised ModelChanged does not wait for the tree
+                Dispatcher.BeginInvoke((Action)UpdateFileList);
+            }
+        }
+
+        /// <summary>
+        /// One node per open file (Location.bIsFile) beneath "Files", filled by the port explorer. The node of a
+        /// closed file is emptied (its views are closed) and removed.
+        /// </summary>
+        private void UpdateFileList()
+        {
+            List<Location> listLocation = App.MyModelAccess.GetLocationList().listLocation;
+
+            for (int iTree = m_oFilesItem.Items.Count - 1; iTree >= 0; iTree = iTree - 1)
+            {
+                ImageTreeViewItem oFileItem = (ImageTreeViewItem)m_oFilesItem.Items[iTree];
+                if (!listLocation.Contains((Location)oFileItem.Content))
+                {
+                    PortExplorer.UpdateDeviceListRomoveOld(oFileItem, new List<Device>());
+                    m_oFilesItem.Items.Remove(oFileItem);
+                }
+            }
+
+            foreach (Location oLocation in listLocation)
+            {
+                if (!oLocation.bIsFile)
+                    continue;
+
+                ImageTreeViewItem oFileItem = null;
+                foreach (ImageTreeViewItem oItem in m_oFilesItem.Items)
+                {
+                    if (oItem.Content == oLocation)
+                        oFileItem = oItem;
+                }
+                if (oFileItem == null)
+                {
+                    oFileItem = new ImageTreeViewItem(24, 24, oLocation);
+                    oFileItem.Text = oLocation.strLocation;
+                    oFileItem.IsExpanded = true;
+                    oFileItem.ContextMenu = FindResource("FileContextMenu") as ContextMenu;
+                    m_oFilesItem.Items.Add(oFileItem);
+                }
+                PortExplorer.UpdateDeviceList(oFileItem, oLocation);
+            }
+        }
+
+        /// <summary>
+        /// The location of the file node the file context menu was opened on
+        /// </summary>
+        private static string GetFileLocation(object sender)
+        {
+            ContextMenu oContextMenu = (sender as MenuItem).Parent as ContextMenu;
+            return ((oContextMenu.PlacementTarget as ImageTreeViewItem).Content as Location).strLocation;
+        }
+
+        private void FileContextMenuSave_Click(object sender, RoutedEventArgs e)
+        {
+            ModelAccessWrapper.Save(GetFileLocation(sender), new Link());
+        }
+
+        private void FileContextMenuClose_Click(object sender, RoutedEventArgs e)
+        {
+            ModelAccessWrapper.CloseFile(GetFileLocation(sender));
+        }
+
+        /// <summary>
+        /// Asks and opens the file's device as a virtual device (ModelAccessWrapper.SwitchToVirtual); the result
+        /// goes to the message list.
+        /// </summary>
+        private void FileContextMenuSwitchToVirtual_Click(object sender, RoutedEventArgs e)
+        {
+            string strLocation = GetFileLocation(sender);
+            ReturnCode oRC = ModelAccessWrapper.SwitchToVirtual(strLocation);
+            Util.ListUtil.AddListItem(MessageListBox, strLocation + " " + oRC.ToString(), oRC == ReturnCode.OK ? Brushes.LightGreen : Brushes.Tomato, true);
+        }
+
+        #endregion open files
 
         #region tools
 
