@@ -179,8 +179,10 @@ namespace DeviceStandIn
         public const byte c_ucUnitTimeUtc = 35;
 
         // property words: display Eth/LCD 0x06, writable 0x08, actual value 0x10; typ << 8; unit << 13
-        private const uint c_unU8 = 0x0006, c_unU16 = 0x0106, c_unU32 = 0x0206, c_unS16 = 0x0506;
+        private const uint c_unU8 = 0x0006, c_unU16 = 0x0106, c_unU32 = 0x0206, c_unS16 = 0x0506, c_unF32 = 0x0806;
         private const uint c_unWrite = 0x08, c_unActual = 0x10, c_unF32Write = 0x080E;
+        // units (PropertyUnit): energy Ws, on/off, °C, s, V
+        private const uint c_unWs = 9 << 13, c_unOnOff = 22 << 13, c_unDegreeC = 27 << 13, c_unSeconds = 33 << 13, c_unVolt = 36 << 13;
         // the clock is a live value too (0x10), so the service reads it with READ_VALUE
         private const uint c_unClock = 0x0206 | 0x08 | 0x10 | (c_ucUnitTimeUtc << 13);
 
@@ -189,6 +191,15 @@ namespace DeviceStandIn
         private const byte c_ucActual = 2, c_ucOpSeconds = 0, c_ucEnergy = 1, c_ucRegulator = 2, c_ucTemperature = 3;
         private const byte c_ucLogger = 192;
         private const int c_nLoggerPeriod = 10;     // one logger entry per 10 operating seconds
+        // the signals of the alignment (assembly 3: readings, calibration, hardware settings) and
+        // the physical values around the device that an external meter sees (assembly 4)
+        private const byte c_ucCalibration = 3, c_ucUIAV = 0, c_ucUIOffset = 1, c_ucUIOffsetEff = 2, c_ucUIScaleInside = 3, c_ucUIScaleTransformer = 4;
+        private const byte c_ucAOOutputValue = 12, c_ucAOOffset = 13, c_ucAOCal = 14, c_ucSPAV = 18, c_ucSPCal = 19, c_ucTempAV = 20, c_ucTempOffset = 21;
+        private const byte c_ucPhysical = 4, c_ucUIInput = 0, c_ucSPInput = 1, c_ucTempInput = 2, c_ucAOMeasured = 3;
+        // the hardware's own errors, which the alignment corrects; inputs and output reach 10 V
+        // at the full scale of 0x8000 counts
+        private const float c_fFullScale = 10f, c_fUIGain = 0.96f, c_fUIZero = 0.12f, c_fUIOffsetStep = 0.05f;
+        private const float c_fAOGain = 1.03f, c_fAOZero = 0.1f, c_fSPGain = 0.97f, c_fTempError = -1.5f;
         private const uint c_unLoggerKeep = 64;     // entries the logger holds
 
         // firmware struct: ID block, boot block, program block (address 8 + length 4 each)
@@ -230,9 +241,11 @@ namespace DeviceStandIn
             m_ucGroup = ucGroup;
             m_strStatePath = strStatePath;
             m_aucDeviceNumber = new byte[] { 0x47, 0x41, ucGroup, 0x01 };
-            m_unFwId = 0x4C000001u | ((uint)ucGroup << 8);
+            // a firmware ID of the WPF program's firmware file table (FirmwareIDs), for the group it plays
+            m_unFwId = (ucGroup == 1) ? 20u : (ucGroup == 101) ? 38u : (ucGroup == 201) ? 18u : (ucVersion == 2) ? 24u : 2u;
             m_strGroupName = "Gartario_L" + ucGroup;
-            m_aucFCDevice = new byte[] { 1, 2, 3, 6, 8, 9, 10, 0x40, 126, 127,
+            // 0x51: the firmware block transfer (BlockTransferRequest) the bootloader telegrams serve
+            m_aucFCDevice = new byte[] { 1, 2, 3, 6, 8, 9, 10, 0x40, 0x51, 126, 127,
                                          128, 129, 130, 131, 132, 133, 134, 135, 136, 137, 138, 139, 140, 141 };
             m_aucFCSubDevice = new byte[] { 1, 2, 3, 4, 5, 6, 7, 8, 9, 10, 11, 12, 17,
                                             128, 129, 130, 131, 132, 133, 134, 135, 136, 137, 138, 139, 140, 141 };
@@ -263,10 +276,46 @@ namespace DeviceStandIn
                 oSD.m_listAssembly.Add(oPA);
 
                 oPA = new ParamAssembly(c_ucActual, "ActualValues", 0, "Actual");
-                oPA.m_listParam.Add(new Param(c_ucOpSeconds, c_unU32 | c_unActual, 0, 0, 0xFFFFFFFF, "OPSEC"));
-                oPA.m_listParam.Add(new Param(c_ucEnergy, c_unU32 | c_unActual, 0, 0, 0xFFFFFFFF, "ENERGY"));
-                oPA.m_listParam.Add(new Param(c_ucRegulator, c_unU8 | c_unActual, 1, 0, 1, "REGON"));
-                oPA.m_listParam.Add(new Param(c_ucTemperature, c_unS16 | c_unActual, 215, unchecked((uint)-400), 1500, "TEMP"));
+                oPA.m_listParam.Add(new Param(c_ucOpSeconds, c_unU32 | c_unActual | c_unSeconds, 0, 0, 0xFFFFFFFF, "OPSEC"));
+                oPA.m_listParam.Add(new Param(c_ucEnergy, c_unU32 | c_unActual | c_unWs, 0, 0, 0xFFFFFFFF, "ENERGY"));
+                oPA.m_listParam.Add(new Param(c_ucRegulator, c_unU8 | c_unActual | c_unOnOff, 1, 0, 1, "REGON"));
+                oPA.m_listParam.Add(new Param(c_ucTemperature, c_unS16 | c_unActual | c_unDegreeC, 215, unchecked((uint)-400), 1500, "TEMP"));
+                oSD.m_listAssembly.Add(oPA);
+
+                // universal input, analog output, setpoint input and temperature as the alignment
+                // uses them; the hardware settings are kept like any other parameter
+                oPA = new ParamAssembly(c_ucCalibration, "Calibration", 0, "Calibration");
+                oPA.m_listParam.Add(new Param(c_ucUIAV, c_unF32 | c_unActual | c_unVolt, 0, FloatBits(-100f), FloatBits(100f), "UIAV"));
+                oPA.m_listParam.Add(new Param(c_ucUIOffset, c_unU8 | c_unWrite, 0, 0, 255, "UIOFS"));
+                oPA.m_listParam.Add(new Param(c_ucUIOffsetEff, c_unF32Write | c_unVolt, 0, FloatBits(-1f), FloatBits(1f), "UIOFSEFF"));
+                oPA.m_listParam.Add(new Param(c_ucUIScaleInside, c_unF32Write, FloatBits(1f), FloatBits(0.5f), FloatBits(2f), "UISCIN"));
+                oPA.m_listParam.Add(new Param(c_ucUIScaleTransformer, c_unF32Write, FloatBits(1f), FloatBits(0.5f), FloatBits(2f), "UISCTR"));
+                oPA.m_listParam.Add(new Param(5, c_unU8 | c_unWrite, 4, 0, 15, "AOAVG"));
+                oPA.m_listParam.Add(new Param(6, c_unU8 | c_unWrite, 1, 0, 3, "AORANGE"));
+                oPA.m_listParam.Add(new Param(7, c_unU8 | c_unWrite, 0, 0, 3, "AOPHASE"));
+                oPA.m_listParam.Add(new Param(8, c_unU8 | c_unWrite, 2, 0, 15, "AOVALUE"));
+                oPA.m_listParam.Add(new Param(9, c_unU8 | c_unWrite, 0, 0, 3, "AOVALPH"));
+                oPA.m_listParam.Add(new Param(10, c_unF32Write, FloatBits(0f), FloatBits(-1000f), FloatBits(1000f), "AOSCMIN"));
+                oPA.m_listParam.Add(new Param(11, c_unF32Write, FloatBits(100f), FloatBits(-1000f), FloatBits(1000f), "AOSCMAX"));
+                oPA.m_listParam.Add(new Param(c_ucAOOutputValue, c_unU16 | c_unWrite, 0, 0, 0x8000, "AOOUT"));
+                oPA.m_listParam.Add(new Param(c_ucAOOffset, c_unS16 | c_unWrite, 0, unchecked((uint)-4096), 4095, "AOOFS"));
+                oPA.m_listParam.Add(new Param(c_ucAOCal, c_unF32Write, FloatBits(1f), FloatBits(0.5f), FloatBits(2f), "AOCAL"));
+                oPA.m_listParam.Add(new Param(15, c_unU8 | c_unWrite, 1, 0, 3, "SPRANGE"));
+                oPA.m_listParam.Add(new Param(16, c_unU16 | c_unWrite, 0, 0, 10000, "SPSCMIN"));
+                oPA.m_listParam.Add(new Param(17, c_unU16 | c_unWrite, 100, 0, 10000, "SPSCMAX"));
+                oPA.m_listParam.Add(new Param(c_ucSPAV, c_unU16 | c_unActual, 0, 0, 0xFFFF, "SPAV"));
+                oPA.m_listParam.Add(new Param(c_ucSPCal, c_unF32Write, FloatBits(1f), FloatBits(0.5f), FloatBits(2f), "SPCAL"));
+                oPA.m_listParam.Add(new Param(c_ucTempAV, c_unF32 | c_unActual | c_unDegreeC, 0, FloatBits(-100f), FloatBits(300f), "TEMPAV"));
+                oPA.m_listParam.Add(new Param(c_ucTempOffset, c_unF32Write | c_unDegreeC, 0, FloatBits(-10f), FloatBits(10f), "TEMPOFS"));
+                oSD.m_listAssembly.Add(oPA);
+
+                // the simulated world around the device: the inputs applied to it (set by the
+                // operator, here the caller) and its analog output as a meter measures it
+                oPA = new ParamAssembly(c_ucPhysical, "Physical", 0, "Physical");
+                oPA.m_listParam.Add(new Param(c_ucUIInput, c_unF32Write | c_unVolt, 0, FloatBits(-20f), FloatBits(20f), "UIIN"));
+                oPA.m_listParam.Add(new Param(c_ucSPInput, c_unF32Write | c_unVolt, FloatBits(5f), FloatBits(0f), FloatBits(10f), "SPIN"));
+                oPA.m_listParam.Add(new Param(c_ucTempInput, c_unF32Write | c_unDegreeC, FloatBits(25f), FloatBits(-40f), FloatBits(150f), "TEMPIN"));
+                oPA.m_listParam.Add(new Param(c_ucAOMeasured, c_unF32 | c_unActual | c_unVolt, 0, FloatBits(-20f), FloatBits(20f), "AOMEAS"));
                 oSD.m_listAssembly.Add(oPA);
 
                 // the data logger (ReadDataLoggerEntry carries no link, so only instance 0 has one)
@@ -274,14 +323,15 @@ namespace DeviceStandIn
                 {
                     oPA = new ParamAssembly(c_ucLogger, "DataLogger", 0, "Logger");
                     oPA.m_listParam.Add(new Param(0, c_unU32, 0, 0, 0xFFFFFFFF, "DLCOUNT"));
-                    oPA.m_listParam.Add(new Param(1, c_unU32, 0, 0, 0xFFFFFFFF, "DLOPSEC"));
-                    oPA.m_listParam.Add(new Param(2, c_unS16, 0, unchecked((uint)-400), 1500, "DLTEMP"));
+                    oPA.m_listParam.Add(new Param(1, c_unU32 | c_unSeconds, 0, 0, 0xFFFFFFFF, "DLOPSEC"));
+                    oPA.m_listParam.Add(new Param(2, c_unS16 | c_unDegreeC, 0, unchecked((uint)-400), 1500, "DLTEMP"));
                     oSD.m_listAssembly.Add(oPA);
                 }
                 m_listSubDevice.Add(oSD);
             }
             Load();
             SetLoggerValues();
+            m_listSubDevice.ForEach(e => Measure(e));
             // the clock runs on while the device is off
             m_listSubDevice.ForEach(e => e.GetParam(c_ucSettings, 0, c_ucClockID).m_unValue = unNow);
             SetStructChanged();
@@ -463,6 +513,7 @@ namespace DeviceStandIn
                         oParam.m_unValue = unValue;
                         oSD.m_ucChangeState |= c_ucParam;
                     }
+                    Measure(oSD);
                     Save();
                     break;
                 case FC.ReadDataLoggerEntry:
@@ -544,6 +595,7 @@ namespace DeviceStandIn
                         }
                     }
                 }
+                Measure(oSD);
                 switch (oFC)
                 {
                     case FC.REGULATOR_OFF:
@@ -747,6 +799,28 @@ namespace DeviceStandIn
         }
 
         /// <summary>
+        /// The readings of the alignment's signals, from the physical inputs, the hardware's own
+        /// errors and the calibration written: the universal input (V) is scaled after its offset
+        /// steps and effective offset, the setpoint input reads in counts (0x8000 = full scale)
+        /// times its gain, the temperature adds its offset; the analog output (V) comes from the
+        /// output value times its gain plus its offset in units of 8 counts
+        /// </summary>
+        private static void Measure(SubDevice oSD)
+        {
+            Func<byte, byte, float> Value = (ucGroupID, ucParamID) => FloatFromBits(oSD.GetParam(ucGroupID, 0, ucParamID).m_unValue);
+            float fUI = (Value(c_ucPhysical, c_ucUIInput) * c_fUIGain + c_fUIZero + 0.01f * oSD.m_ucInstance
+                - oSD.GetParam(c_ucCalibration, 0, c_ucUIOffset).m_unValue * c_fUIOffsetStep - Value(c_ucCalibration, c_ucUIOffsetEff))
+                * Value(c_ucCalibration, c_ucUIScaleInside) * Value(c_ucCalibration, c_ucUIScaleTransformer);
+            oSD.GetParam(c_ucCalibration, 0, c_ucUIAV).m_unValue = FloatBits(fUI);
+            double dSP = Value(c_ucPhysical, c_ucSPInput) / c_fFullScale * 0x8000 * c_fSPGain * Value(c_ucCalibration, c_ucSPCal);
+            oSD.GetParam(c_ucCalibration, 0, c_ucSPAV).m_unValue = (uint)Math.Max(0, Math.Min(0xFFFF, Math.Round(dSP)));
+            oSD.GetParam(c_ucCalibration, 0, c_ucTempAV).m_unValue = FloatBits(Value(c_ucPhysical, c_ucTempInput) + c_fTempError + Value(c_ucCalibration, c_ucTempOffset));
+            double dCounts = oSD.GetParam(c_ucCalibration, 0, c_ucAOOutputValue).m_unValue * Value(c_ucCalibration, c_ucAOCal)
+                + (short)oSD.GetParam(c_ucCalibration, 0, c_ucAOOffset).m_unValue * 8;
+            oSD.GetParam(c_ucPhysical, 0, c_ucAOMeasured).m_unValue = FloatBits((float)(dCounts / 0x8000 * c_fFullScale * c_fAOGain + c_fAOZero));
+        }
+
+        /// <summary>
         /// A (re)start, into the bootloader or back, shows as a changed structure everywhere
         /// </summary>
         private void SetStructChanged()
@@ -869,6 +943,11 @@ namespace DeviceStandIn
         private static uint FloatBits(float fValue)
         {
             return BitConverter.ToUInt32(BitConverter.GetBytes(fValue), 0);
+        }
+
+        private static float FloatFromBits(uint unValue)
+        {
+            return BitConverter.ToSingle(BitConverter.GetBytes(unValue), 0);
         }
 
         private static byte[] FromHex(string strHex)

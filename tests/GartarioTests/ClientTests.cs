@@ -178,18 +178,49 @@ namespace GartarioTests
         }
 
         /// <summary>
-        /// The caller's measurement for the alignment: counts its calls
+        /// The caller's measurement for the alignment, an external meter: it measures the stand-in's
+        /// simulated physical value (assembly 4: UI input, SP input, temperature, AO output), not
+        /// the device's reading; with m_oRC set it fails
         /// </summary>
         private class MeasureSignal : IMeasureSignal
         {
-            public int m_nCalls;
+            public ModelAccess m_oMA;
+            public ReturnCode m_oRC = ReturnCode.OK;
 
             public ReturnCode GetAV(string strLocation, Link oLink, IO_Signal oIOS, ref float fValue)
             {
-                m_nCalls++;
-                fValue = 25f;
-                return ReturnCode.OK;
+                if (m_oRC != ReturnCode.OK)
+                {
+                    return m_oRC;
+                }
+                ReturnReadParam oRead = m_oMA.ReadParam(strLocation, new Link(oLink, "x_x_4_0_" + new[] { IO_Signal.UI, IO_Signal.SP, IO_Signal.TEMP, IO_Signal.AO }.ToList().IndexOf(oIOS)));
+                fValue = GartarioWCFLibrary.HelperClass.DataType.GetF32(oRead.m_ulValue);
+                return (ReturnCode)oRead.m_unRC;
             }
+        }
+
+        /// <summary>
+        /// The operator applies fVolt to the universal input of every sub-device the alignment takes
+        /// </summary>
+        private static void ApplyUIInput(ModelAccess oMA, float fVolt)
+        {
+            foreach (Location oLocation in oMA.GetLocationList().listLocation.Where(e => e.bIsDevice))
+            {
+                foreach (SubDevice oSD in oLocation.oDevice.listGroupSubDevice.SelectMany(e => e.listSubDevice))
+                {
+                    Assert.False(GartarioWCFLibrary.HelperClass.Helper.IsError(oMA.WriteParam(oLocation.strLocation, new Link(oSD.oLink, "x_x_4_0_0"), fVolt)));
+                }
+            }
+        }
+
+        private static float ReadF32(ModelAccess oMA, string strLink)
+        {
+            return GartarioWCFLibrary.HelperClass.DataType.GetF32(oMA.ReadParam(c_strIP, new Link(strLink)).m_ulValue);
+        }
+
+        private static void AssertAllOK(List<ReturnCode> listRC)
+        {
+            Assert.All(listRC, e => Assert.Equal(ReturnCode.OK, e));
         }
         #endregion
 
@@ -199,7 +230,8 @@ namespace GartarioTests
             ModelAccess oMA = m_oFixture.Open();
             Assert.True(oMA.IsConnected());
             Assert.True(Math.Abs((oMA.GetServerDateTime() - DateTime.Now).TotalMinutes) < 1);
-            Assert.True(ModelAccess.oBuildTimeServer.Year > 2000);
+            TimeSpan oAge = DateTime.Now - ModelAccess.oBuildTimeServer;        // a real build time, not a hash
+            Assert.True(oAge >= TimeSpan.Zero && oAge < TimeSpan.FromDays(1), ModelAccess.oBuildTimeServer.ToString());
 
             Assert.Equal(ReturnCode.OK, oMA.DisconnectServer());
             Assert.False(oMA.IsConnected());
@@ -224,12 +256,14 @@ namespace GartarioTests
             Assert.Equal("Gartario_L2", oMA.GetGroupSubDevice(c_strIP, new Link("2")).strGroupSubDeviceName);
             Assert.Equal(2, oMA.GetGroupSubDevice(c_strIP, new Link("2")).listSubDevice.Count);
             Assert.Equal("Settings", oMA.GetParamAssembly(c_strIP, new Link("2_1_1_0")).strInstanceName);
-            Assert.Equal(4, oMA.GetSubDevice(c_strIP, new Link("2_0")).listGroupParamAssembly.Count);
+            Assert.Equal(6, oMA.GetSubDevice(c_strIP, new Link("2_0")).listGroupParamAssembly.Count);
             Assert.Equal("DataLogger", oMA.GetGroupParamAssembly(c_strIP, new Link("2_0_192")).strGroupParamAssemblyName);
             Param oParam = oMA.GetParam(c_strIP, new Link("2_1_0_0_2"));
             Assert.Equal("SERIAL", oParam.strSymbol);
             Assert.Equal(100201UL, oParam.ulValue);
-            Assert.Equal((uint)0x4C000201, oMA.GetFirmware(c_strIP).unFirmwareID);
+            Assert.Equal(2u, oMA.GetFirmware(c_strIP).unFirmwareID);      // Gartario_PX_CE.hex of the WPF table
+            Assert.Contains(FC.BlockTransferRequest, oMA.GetDevice(c_strIP).aoFC);
+            Assert.Equal(PropertyUnit.TEMP_DEGREE_C, oMA.GetParam(c_strIP, new Link("2_1_2_0_3")).oProperty.oUnit);
             Assert.Null(oMA.GetParam(c_strIP, new Link("2_1_0_0_9")));
             // the service's code of a read comes through (slip 2 of notes/client-002.md)
             Assert.Equal(ReturnCode.Unknown_Param, (ReturnCode)oMA.ReadParam(c_strIP, new Link("2_1_0_0_9")).m_unRC);
@@ -424,9 +458,9 @@ namespace GartarioTests
         public void FirmwareInfoAndUpdate()
         {
             ModelAccess oMA = m_oFixture.Open();
-            string strHex = HexFile("fw.hex", 0x4C000201, new byte[] { 0x07, 0xE8, 6, 1, 10, 20, 30, 45 });
+            string strHex = HexFile("fw.hex", 2, new byte[] { 0x07, 0xE8, 6, 1, 10, 20, 30, 45 });
             Firmware oInfo = oMA.GetFirmwareInfoFromHexFile(strHex);
-            Assert.Equal((uint)0x4C000201, oInfo.unFirmwareID);
+            Assert.Equal(2u, oInfo.unFirmwareID);
             Assert.Equal(0x8000UL, oInfo.ulBootBlockAdr);
             Assert.Equal(new DateTime(2024, 6, 1, 10, 20, 30, 450), oInfo.oDateTime);
             string strFile = SavedFile(oMA, "nofw.gartario");
@@ -436,7 +470,7 @@ namespace GartarioTests
 
             // the HEX file goes to the service, which checks it against the device: another
             // device's firmware is refused and the device keeps running
-            string strOther = HexFile("other.hex", 0x4C000301, new byte[] { 0x07, 0xE8, 6, 1, 10, 20, 30, 45 });
+            string strOther = HexFile("other.hex", 20, new byte[] { 0x07, 0xE8, 6, 1, 10, 20, 30, 45 });
             Assert.Equal(ReturnCode.OK, oMA.UpdateFirmware(c_strIP, strOther));
             Assert.True(ClientFixture.WaitUntil(() => oMA.CheckUpdateFirmwareDone(c_strIP) == ReturnCode.FirmwareIDWrong));
             Assert.True(ClientFixture.WaitUntil(() => oMA.GetFirmware(c_strIP).oRC_Progress == ReturnCode.FirmwareIDWrong));
@@ -444,20 +478,67 @@ namespace GartarioTests
         }
 
         [Fact]
-        public void AlignmentWithTheCallersMeasurement()
+        public void AlignmentCalibratesEachSignalWithTheCallersMeasurement()
         {
             ModelAccess oMA = m_oFixture.Open();
-            MeasureSignal oMeasure = new MeasureSignal();
             using (Alignment oAlignment = new Alignment(oMA))
             {
                 Assert.Equal(ReturnCode.IOSignalNoMeasureInterface, oAlignment.GetSubDevices(null));
-                Assert.Equal(ReturnCode.OK, oAlignment.GetSubDevices(oMeasure, DeviceType.G0));
+                Assert.Equal(ReturnCode.OK, oAlignment.GetSubDevices(new MeasureSignal() { m_oMA = oMA }, DeviceType.G0));
                 Assert.True(oAlignment.listAD.Count >= 2);
-                Assert.All(oAlignment.SetDefaultAll(), e => Assert.Equal(ReturnCode.OK, e));
-                // Cal_G0 has no signal table: every device answers that it lacks the signal
-                Assert.All(oAlignment.CalTemperature(IO_Signal.TEMP, 1, 0.5), e => Assert.Equal(ReturnCode.Unknown_Object, e));
-                Assert.All(oAlignment.CalUIOffset(IO_Signal.UI, 1, 0.5), e => Assert.Equal(ReturnCode.Unknown_Object, e));
-                Assert.Equal(0, oMeasure.m_nCalls);
+                AssertAllOK(oAlignment.SetDefaultAll());
+
+                // input shorted: the offset steps, then the effective offset bring the reading to 0
+                ApplyUIInput(oMA, 0f);
+                AssertAllOK(oAlignment.CalUIOffset(IO_Signal.UI, 0.5, 0.1));
+                Assert.NotEqual(0UL, oMA.ReadParam(c_strIP, new Link("2_0_3_0_1")).m_ulValue);
+                AssertAllOK(oAlignment.CalUIOffsetEff(IO_Signal.UI, 0.5, 0.001));
+                Assert.NotEqual(0f, ReadF32(oMA, "2_0_3_0_2"));
+                Assert.Equal(0f, ReadF32(oMA, "2_0_3_0_0"), 3);
+
+                // 5 V applied: the transformer scale brings the reading to the meter's value, and
+                // the inside scale then has nothing left to correct
+                ApplyUIInput(oMA, 5f);
+                AssertAllOK(oAlignment.CalUIScaleTransformer(IO_Signal.UI, 0.1, 0.001));
+                Assert.NotEqual(1f, ReadF32(oMA, "2_0_3_0_4"));
+                AssertAllOK(oAlignment.CalUIScaleInside(IO_Signal.UI, 0.1, 0.001));
+                Assert.Equal(1f, ReadF32(oMA, "2_0_3_0_3"), 3);
+                Assert.Equal(5f, ReadF32(oMA, "2_0_3_0_0"), 3);
+
+                // the analog output: gain and offset; it keeps its hardware settings until restored
+                AssertAllOK(oAlignment.CalAnalogOutput(IO_Signal.AO, 0.1, 0.01));
+                Assert.NotEqual(1f, ReadF32(oMA, "2_0_3_0_14"));
+                Assert.NotEqual(0UL, oMA.ReadParam(c_strIP, new Link("2_0_3_0_13")).m_ulValue);
+                Assert.Equal(0UL, oMA.ReadParam(c_strIP, new Link("2_0_3_0_5")).m_ulValue);
+
+                AssertAllOK(oAlignment.CalSetpoint(IO_Signal.SP, 0.1, 0.001));
+                Assert.NotEqual(1f, ReadF32(oMA, "2_0_3_0_19"));
+
+                // the second run starts from the offset the first one wrote
+                AssertAllOK(oAlignment.CalTemperature(IO_Signal.TEMP, 3, 0.1));
+                float fOffset = ReadF32(oMA, "2_0_3_0_21");
+                Assert.NotEqual(0f, fOffset);
+                AssertAllOK(oAlignment.CalTemperature(IO_Signal.TEMP, 3, 0.1));
+                Assert.Equal(fOffset, ReadF32(oMA, "2_0_3_0_21"), 3);
+
+                AssertAllOK(oAlignment.RestoreParam());
+                Assert.Equal(4UL, oMA.ReadParam(c_strIP, new Link("2_0_3_0_5")).m_ulValue);
+            }
+        }
+
+        [Fact]
+        public void AlignmentRefusesAReadingOutOfToleranceAndHandsBackTheMeasurementError()
+        {
+            ModelAccess oMA = m_oFixture.Open();
+            MeasureSignal oMeasure = new MeasureSignal() { m_oMA = oMA };
+            using (Alignment oAlignment = new Alignment(oMA))
+            {
+                Assert.Equal(ReturnCode.OK, oAlignment.GetSubDevices(oMeasure, DeviceType.G0));
+                // 2 V left on the input: the first reading is past the start tolerance
+                ApplyUIInput(oMA, 2f);
+                Assert.All(oAlignment.CalUIOffset(IO_Signal.UI, 0.5, 0.1), e => Assert.Equal(ReturnCode.IOSignalToHiAbsStart, e));
+                oMeasure.m_oRC = ReturnCode.TimeoutException;
+                Assert.All(oAlignment.CalTemperature(IO_Signal.TEMP, 3, 0.1), e => Assert.Equal(ReturnCode.TimeoutException, e));
             }
         }
 

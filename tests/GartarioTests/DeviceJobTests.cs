@@ -194,7 +194,7 @@ namespace GartarioTests
 
             Wait<object>(InformationTyp.AddPort, c_strPort);
             Wait<InfoDevice>(InformationTyp.AddDevice, c_strPort, null, o => o.aucDeviceNumber.SequenceEqual(new byte[] { 0x47, 0x41, 2, 1 }));
-            Wait<InfoOther>(InformationTyp.SendOtherInfos, c_strPort, null, o => o.m_unInfoOtherTyp == (uint)InfoOtherTyp.AddFirmware && o.astrData[0] == 0x4C000201u.ToString());
+            Wait<InfoOther>(InformationTyp.SendOtherInfos, c_strPort, null, o => o.m_unInfoOtherTyp == (uint)InfoOtherTyp.AddFirmware && o.astrData[0] == "24");     // FWID_GARTARIO_PX_V2
             Wait<InfoGroupSubDevice>(InformationTyp.AddGroupSubDevice, c_strPort, new byte[] { 2, 255, 255, 255, 255 }, o => o.strGroupSubDeviceName == "Gartario_L2");
             Wait<InfoSubDevice>(InformationTyp.AddSubDevice, c_strPort, new byte[] { 2, 1, 255, 255, 255 }, o => o.strInstanceName == "Axis1" && o.strConnectionName == "Port_B");
             Wait<InfoGroupParamAssembly>(InformationTyp.AddGroupParamAssembly, c_strPort, new byte[] { 2, 0, 255, 255, 255 }, o => o.strGroupParamAssemblyName == "Settings");
@@ -371,7 +371,9 @@ namespace GartarioTests
         {
             Open(m_oService, c_strEthernet);
             InfoParamValueList oActual = Wait<InfoParamValueList>(InformationTyp.AddActualValuesEntry, c_strEthernet, new byte[] { 2, 0, 255, 255, 255 });
-            Assert.Equal(5, oActual.aulValue.Length);               // clock, operating seconds, energy, regulator, temperature
+            // clock, operating seconds, energy, regulator, temperature; the alignment's UI, SP and
+            // temperature readings and the analog output as measured
+            Assert.Equal(9, oActual.aulValue.Length);
             // the stand-in logs an entry every 10 operating seconds: [entry number, its seconds, temperature]
             InfoParamValueList oEntry = Wait<InfoParamValueList>(InformationTyp.AddDataloggerEntry, c_strEthernet, new byte[] { 2, 0, 255, 255, 255 }, null, 25000);
             Assert.Equal(oEntry.aulValue[0] * 10, oEntry.aulValue[1]);

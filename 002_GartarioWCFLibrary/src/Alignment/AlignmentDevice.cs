@@ -31,7 +31,7 @@ namespace GartarioWCFLibrary.Alignment
 			m_strLocation = strLocation;
 			m_oLink = new Model.Link(oLink);
 			m_oDeviceType = DeviceType.G0;
-			m_oCal = new Cal_G0();
+			m_oCal = new Cal_G0(m_oLink);
 			m_oCal.m_strLocation = strLocation;
 			m_oCal.m_oLink = m_oLink;
 			m_oCal.m_oIMS = oIMS;

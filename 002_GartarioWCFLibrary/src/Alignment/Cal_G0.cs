@@ -10,6 +10,46 @@ namespace GartarioWCFLibrary.Alignment
     /// </summary>
     class Cal_G0 : Cal
 	{
+        /// <summary>
+        /// The signals of a G0 sub-device and the parameters each uses, on the sub-device's own
+        /// link. Assembly 3 holds the readings, the calibration and the hardware settings that a
+        /// calibration applies; inputs and the output reach 10 at full scale.
+        /// </summary>
+        internal Cal_G0(Model.Link oLink)
+        {
+            m_listSignalUI.Add(new SignalUI(IO_Signal.UI, false, 10f,
+                GetParamLink(oLink, "x_x_3_0_0"),           // reading (F32)
+                GetParamLink(oLink, "x_x_3_0_1"),           // offset steps (U8)
+                GetParamLink(oLink, "x_x_3_0_2"),           // offset eff (F32)
+                GetParamLink(oLink, "x_x_3_0_3"),           // scale inside (F32)
+                GetParamLink(oLink, "x_x_3_0_4")));         // scale transformer (F32)
+            m_listSignalAO.Add(new SignalAO(IO_Signal.AO, false, 10f,
+                GetParamLink(oLink, "x_x_3_0_5"), 0,        // average: none
+                GetParamLink(oLink, "x_x_3_0_6"), 0,        // range: 0..10
+                GetParamLink(oLink, "x_x_3_0_7"), 0,        // phase
+                GetParamLink(oLink, "x_x_3_0_8"), 0,        // value: the output value below
+                GetParamLink(oLink, "x_x_3_0_9"), 0,        // value phase
+                GetParamLink(oLink, "x_x_3_0_10"), 0f,      // scale min
+                GetParamLink(oLink, "x_x_3_0_11"), 10f,     // scale max
+                GetParamLink(oLink, "x_x_3_0_12"),          // output value (U16 counts)
+                GetParamLink(oLink, "x_x_3_0_13"),          // offset (S16, 8 counts)
+                GetParamLink(oLink, "x_x_3_0_14")));        // gain (F32)
+            m_listSignalSP.Add(new SignalSP(IO_Signal.SP, false, 10f,
+                GetParamLink(oLink, "x_x_3_0_15"), 0,       // range: 0..10
+                GetParamLink(oLink, "x_x_3_0_16"), 0,       // scale min
+                GetParamLink(oLink, "x_x_3_0_17"), 1000,    // scale max
+                GetParamLink(oLink, "x_x_3_0_18"),          // reading (U16 counts)
+                GetParamLink(oLink, "x_x_3_0_19")));        // gain (F32)
+            m_listSignalTemp.Add(new SignalTemp(IO_Signal.TEMP, false,
+                GetParamLink(oLink, "x_x_3_0_20"),          // reading (F32)
+                GetParamLink(oLink, "x_x_3_0_21")));        // offset (F32)
+        }
+
+        private static string GetParamLink(Model.Link oLink, string strParam)
+        {
+            return new Model.Link(oLink, strParam).GetString();
+        }
+
         /// <see cref="GartarioWCFLibrary.Alignment.Cal.SetDefaultAll" />
 		internal override Model.ReturnCode SetDefaultAll()
 		{

@@ -89,6 +89,14 @@ namespace GartarioWCFLibrary.Alignment
 					return oReturnCode;
 			}
 
+			if (this.m_oTempOffset != null)
+			{
+				oReturnCode = Alignment.s_oModelAccess.WriteParam(strLocation, this.m_oTempOffset, 0f);
+
+				if (HelperClass.Helper.IsError(oReturnCode))
+					return oReturnCode;
+			}
+
 			return Model.ReturnCode.OK;
 		}
 
