@@ -128,9 +128,13 @@ namespace GartarioServiceLibrary.Management
       {
         return(null);
       }
-      while (Server.s_ucNextTelegramm == 0)
+      while ((Server.s_ucNextTelegramm == 0) && (bStop == false))
       {
         Thread.Sleep(50);
+      }
+      if (bStop == true)
+      {
+        return(null);
       }
       if (Server.s_ucNextTelegramm < 2)
       {
