@@ -185,9 +185,9 @@ namespace GartarioServiceLibrary.Management
 								{
 									Helper.TraceWriteLine("Open new port " + oPortNew.m_strPortName);
 
-									// Opener threads add to the list under the list itself, not
-									// m_oLock, which is held only by the caller.
-									lock (m_oOpenPortList)
+									// Opener threads add to the list under m_oLock, the same
+									// lock held by the scan and close calls.
+									lock (m_oLock)
 									{
 										m_oOpenPortList.Add(oPortService);
 										oPortService.m_oInform.InformAddPort(oPortService.m_strPortName, null);
@@ -404,7 +404,7 @@ namespace GartarioServiceLibrary.Management
 											{
 												foreach (USBDevice oUSBDevice in m_oUSBDeviceList)
 												{
-													if (((!oUSBDevice.strDeviceIdEnd.Equals("")) && (oNewPort.m_strDeviceID.EndsWith(oUSBDevice.strDeviceIdEnd))) || ((oNewPort.m_strDeviceID.StartsWith(oUSBDevice.strDeviceIdStart)) && ((oUSBDevice.strManufacturer.Equals("")) || (oNewPort.m_strManufacturer.StartsWith(oUSBDevice.strManufacturer)))))
+													if (((!oUSBDevice.strDeviceIdEnd.Equals("")) && (oNewPort.m_strDeviceID.EndsWith(oUSBDevice.strDeviceIdEnd))) || ((oUSBDevice.strDeviceIdEnd.Equals("")) && (oNewPort.m_strDeviceID.StartsWith(oUSBDevice.strDeviceIdStart)) && ((oUSBDevice.strManufacturer.Equals("")) || (oNewPort.m_strManufacturer.StartsWith(oUSBDevice.strManufacturer)))))
 													{
 														oNewPort.m_anBaudRate = oUSBDevice.anBaudRate;
 														oNewPortList.Add(oNewPort);
