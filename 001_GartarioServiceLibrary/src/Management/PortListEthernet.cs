@@ -189,7 +189,7 @@ namespace GartarioServiceLibrary.Management
                 oBroadcastInfo.m_nPortReceive = ((IPEndPoint)oBroadcastInfo.m_oSocket.LocalEndPoint).Port;
                 oBroadcastInfo.m_oBindEndPoint = new IPEndPoint(IPAddress.Any, oBroadcastInfo.m_nPortReceive);
                 // Added before BeginReceiveFrom so the callback can always find the entry by its
-                // IAsyncResult.
+                // state object.
                 lock (m_oLockBIL)
                 {
                     oBroadcastInfo.oDateTime = DateTime.Now;
@@ -237,12 +237,12 @@ namespace GartarioServiceLibrary.Management
                 BroadcastInfo oBroadcastInfo = null;
                 lock (m_oLockBIL)
                 {
-                    // Matching on the stored IAsyncResult links the completed receive to its
-                    // socket; when a result completes at once, before it is stored, no entry
-                    // matches and listening on that socket stops.
+                    // Matching on the state object passed to BeginReceiveFrom links the completed
+                    // receive to its socket, even when it completes before its IAsyncResult is
+                    // stored.
                     foreach (BroadcastInfo item in m_oBroadcastInfoList)
                     {
-                        if (item.m_oIAsyncResult == result)
+                        if (item.m_oState == result.AsyncState)
                         {
                             StartEthernet(result, item);
                             oBroadcastInfo = item;
