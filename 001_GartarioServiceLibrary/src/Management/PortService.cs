@@ -166,8 +166,8 @@ namespace GartarioServiceLibrary.Management
                         {
                             // The reply must list the parameters in the same order as the cached
                             // assembly. On the first mismatch the method returns with the Data
-                            // code set by the earlier checks still in place, and the filled
-                            // entries are kept.
+                            // code, and the filled entries are kept.
+                            oReturnReadParamAssembly.m_unRC = (uint)ReturnCode.Data;
                             return oReturnReadParamAssembly;
                         }
                         oReturnReadParamAssembly.m_aucParamID[ii] = oLink.uc5ParamID;
