@@ -41,11 +41,6 @@ namespace GartarioWCFLibrary.Alignment
                 s_oModelAccess = oModelAccess;
         }
 
-        ~Alignment()
-        {
-            ClearParam();
-        }
-
         public void Dispose()
         {
             ClearParam();
@@ -54,8 +49,9 @@ namespace GartarioWCFLibrary.Alignment
         public ReturnCode GetSubDevices(IMeasureSignal oIMS, DeviceType oDeviceType = DeviceType.UNKNOWN)
         {
             ClearParam();
-            // Cleared outside m_oLock, so a job running at the same time can see the list change.
-            m_listAD.Clear();
+            // Cleared under m_oLock, so a running job finishes before the list changes.
+            lock (m_oLock)
+                m_listAD.Clear();
             if (oIMS == null)
                 return ReturnCode.IOSignalNoMeasureInterface;
             lock (m_oLock)
@@ -77,19 +73,19 @@ namespace GartarioWCFLibrary.Alignment
                         }
                     }
                 }
-            }
  
-            // herausfiltern anderen Typs
-            if (oDeviceType != DeviceType.UNKNOWN)
-            {
-                // The index steps back after RemoveAt, so the element that moves into this slot is
-                // still checked.
-                for (int i = 0; i < m_listAD.Count; i++)
+                // herausfiltern anderen Typs
+                if (oDeviceType != DeviceType.UNKNOWN)
                 {
-                    if (m_listAD[i].oDeviceType != oDeviceType)
+                    // The index steps back after RemoveAt, so the element that moves into this slot is
+                    // still checked.
+                    for (int i = 0; i < m_listAD.Count; i++)
                     {
-                        m_listAD.RemoveAt(i);
-                        i--;
+                        if (m_listAD[i].oDeviceType != oDeviceType)
+                        {
+                            m_listAD.RemoveAt(i);
+                            i--;
+                        }
                     }
                 }
             }
@@ -263,7 +259,7 @@ namespace GartarioWCFLibrary.Alignment
         public void ClearParam()
         {
             // Clears shared HWParam state for every device, with null arguments, not only for this
-            // instance. The finalizer also calls this.
+            // instance.
             HWParam.ClearParam(null, null);
         }
     }
