@@ -610,7 +610,8 @@ namespace GartarioWCFLibrary.Alignment
 			if (HelperClass.Helper.IsError(oReturnCode))
 				return oReturnCode;
 
-			// Unlike the other steps, there is no wait before the verification read.
+			Thread.Sleep(iTimeWait);
+
 			oReturnCode = GetAV(oSignalTemp, ref fAT);
 
             if (HelperClass.Helper.IsError(oReturnCode))
