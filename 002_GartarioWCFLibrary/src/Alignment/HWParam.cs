@@ -141,8 +141,11 @@ namespace GartarioWCFLibrary.Alignment
 
             if (strLocation == null)
             {
-                // The null-location path clears the list without taking the lock.
-                s_listHWParam.Clear();
+                // The null-location path clears the whole list.
+                lock (s_oLock)
+                {
+                    s_listHWParam.Clear();
+                }
                 return;
             }
 
