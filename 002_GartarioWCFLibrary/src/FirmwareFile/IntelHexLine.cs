@@ -83,6 +83,8 @@ namespace GartarioWCFLibrary.FirmwareFile
                 aucBytes[i] = CharsToByte(achChars[1 + i * 2], achChars[2 + i * 2]);
             }
             // einzelne Bestandteile einer Zeile auslesen
+            if (aucBytes.Length < 5 || aucBytes.Length < 5 + aucBytes[0])
+                return ReturnCode.FirmwareLineLength;
             m_ucByteCount = aucBytes[0];
             m_nAdressePart = (aucBytes[1] << 8) + aucBytes[2];
             m_ucTyp = aucBytes[3];
