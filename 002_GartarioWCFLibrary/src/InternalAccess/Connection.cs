@@ -327,6 +327,25 @@ namespace GartarioWCFLibrary.InternalAccess
             {
                 m_nErrorCount++;
 
+                lock (m_oLock)
+                {
+                    if (m_oChannelFactory != null)
+                    {
+                        try
+                        {
+                            m_oChannelFactory.Abort();
+                        }
+                        catch (Exception e)
+                        {
+                            Helper.ConsoleWriteLine("Exception Connection.ReConnect: " + e.Message);
+                        }
+                    }
+                    if (m_oGartarioCallBack != null)
+                    {
+                        m_oGartarioCallBack.Stop();
+                    }
+                }
+
                 // Die Connection im Client steuert die CallBacks
                 m_oGartarioCallBack = new GartarioCallBack();
                 m_oGartarioCallBack.SetCallback(m_oGartarioServiceCallback);
@@ -651,6 +670,25 @@ namespace GartarioWCFLibrary.InternalAccess
             if (m_nErrorCount < 1)
             {
                 m_nErrorCount++;
+
+                lock (m_oLock)
+                {
+                    if (m_oClient != null)
+                    {
+                        try
+                        {
+                            m_oClient.Abort();
+                        }
+                        catch (Exception e)
+                        {
+                            Helper.ConsoleWriteLine("Exception Connection.ReConnect: " + e.Message);
+                        }
+                    }
+                    if (m_oGartarioCallBack != null)
+                    {
+                        m_oGartarioCallBack.Stop();
+                    }
+                }
 
                 // Die Connection im Client steuert die CallBacks
                 m_oGartarioCallBack = new GartarioCallBack();
