@@ -40,6 +40,8 @@ namespace GartarioWCFLibrary.InternalAccess
       {
         // Until this is set, information is queued but not delivered.
         m_bCallbackActive = true;
+        // Wakes the loop so information queued before activation is delivered.
+        m_waitHandle.Set();
       }
     }
     public void Stop()
