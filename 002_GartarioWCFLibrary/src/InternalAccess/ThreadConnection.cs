@@ -144,7 +144,8 @@ namespace GartarioWCFLibrary.InternalAccess
         // being handed over.
         if(m_bAbort)
         {
-          m_oConnection.DoDispose();
+          if(m_oConnection != null)
+            m_oConnection.DoDispose();
           return;
         }
         // Reentrant call on the held lock; m_bAbort is false here, so it stays false and the
