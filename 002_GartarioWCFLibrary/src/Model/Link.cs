@@ -479,27 +479,27 @@ namespace GartarioWCFLibrary.Model
 
         public static bool operator >= (Link l1, Link l2)
         {
-            if (l1.uc1GroupSubDeviceID < l2.uc1GroupSubDeviceID)
-                return false;
-            if (l1.uc2SubDeviceInstance < l2.uc2SubDeviceInstance)
-                return false;
-            if (l1.uc3GroupParamAssemblyID < l2.uc3GroupParamAssemblyID)
-                return false;
-            if (l1.uc4ParamAssemblyInstance < l2.uc4ParamAssemblyInstance)
-                return false;
+            if (l1.uc1GroupSubDeviceID != l2.uc1GroupSubDeviceID)
+                return l1.uc1GroupSubDeviceID > l2.uc1GroupSubDeviceID;
+            if (l1.uc2SubDeviceInstance != l2.uc2SubDeviceInstance)
+                return l1.uc2SubDeviceInstance > l2.uc2SubDeviceInstance;
+            if (l1.uc3GroupParamAssemblyID != l2.uc3GroupParamAssemblyID)
+                return l1.uc3GroupParamAssemblyID > l2.uc3GroupParamAssemblyID;
+            if (l1.uc4ParamAssemblyInstance != l2.uc4ParamAssemblyInstance)
+                return l1.uc4ParamAssemblyInstance > l2.uc4ParamAssemblyInstance;
             return l1.uc5ParamID >= l2.uc5ParamID;
         }
 
         public static bool operator <= (Link l1, Link l2)
         {
-            if (l1.uc1GroupSubDeviceID > l2.uc1GroupSubDeviceID)
-                return false;
-            if (l1.uc2SubDeviceInstance > l2.uc2SubDeviceInstance)
-                return false;
-            if (l1.uc3GroupParamAssemblyID > l2.uc3GroupParamAssemblyID)
-                return false;
-            if (l1.uc4ParamAssemblyInstance > l2.uc4ParamAssemblyInstance)
-                return false;
+            if (l1.uc1GroupSubDeviceID != l2.uc1GroupSubDeviceID)
+                return l1.uc1GroupSubDeviceID < l2.uc1GroupSubDeviceID;
+            if (l1.uc2SubDeviceInstance != l2.uc2SubDeviceInstance)
+                return l1.uc2SubDeviceInstance < l2.uc2SubDeviceInstance;
+            if (l1.uc3GroupParamAssemblyID != l2.uc3GroupParamAssemblyID)
+                return l1.uc3GroupParamAssemblyID < l2.uc3GroupParamAssemblyID;
+            if (l1.uc4ParamAssemblyInstance != l2.uc4ParamAssemblyInstance)
+                return l1.uc4ParamAssemblyInstance < l2.uc4ParamAssemblyInstance;
             return l1.uc5ParamID <= l2.uc5ParamID;
         }
         #endregion
