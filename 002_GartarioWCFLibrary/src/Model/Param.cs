@@ -274,7 +274,7 @@ namespace GartarioWCFLibrary.Model {
                             try {
                                 if (MinMaxValidation) {
                                     float fTemp = float.Parse(myValueString);
-                                    if ((fTemp >= (float)this.GetMin()) && (fTemp <= (float)this.GetMax())) {
+                                    if ((fTemp >= Convert.ToSingle(this.GetMin())) && (fTemp <= Convert.ToSingle(this.GetMax()))) {
                                         return fTemp;
                                     } else {
                                         return null;
