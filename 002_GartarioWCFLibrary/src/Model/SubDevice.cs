@@ -384,7 +384,7 @@ namespace GartarioWCFLibrary.Model
         {
             // No range check: a chart index outside 0-2 or an axis index outside 0-1 throws
             // IndexOutOfRangeException; the null check covers only empty slots.
-            if (m_oDiagram.oCharts[_noChart].oYAxis[_noAxis] != null)
+            if (m_oDiagram != null && m_oDiagram.oCharts[_noChart].oYAxis[_noAxis] != null)
             {
                 m_oDiagram.oCharts[_noChart].oYAxis[_noAxis].Change(_noAxis, _iCountSerie, _ActMin, _ActMax, _Min, _Max, _serieList);
             }
@@ -392,7 +392,7 @@ namespace GartarioWCFLibrary.Model
 
         internal void AddXAxisEntry(int _noChart, IComparable _ActMin, IComparable _ActMax, IComparable _Min, IComparable _Max)
         {
-            if (m_oDiagram.oCharts[_noChart].oXAxis != null)
+            if (m_oDiagram != null && m_oDiagram.oCharts[_noChart].oXAxis != null)
             {
                 // X axes always get number 0, a series count of 0 and no added series.
                 m_oDiagram.oCharts[_noChart].oXAxis.Change(0, 0, _ActMin, _ActMax, _Min, _Max, null);
@@ -401,7 +401,7 @@ namespace GartarioWCFLibrary.Model
 
         internal void AddChartEntry(int _noChart, bool _visible)
         {
-            if (m_oDiagram.oCharts[_noChart] != null)
+            if (m_oDiagram != null && m_oDiagram.oCharts[_noChart] != null)
             {
                 m_oDiagram.oCharts[_noChart].Change(_noChart, _visible);
             }
@@ -448,7 +448,7 @@ namespace GartarioWCFLibrary.Model
                     oParamNew = new Param(oParamNew);
 
                     //Änderungshistory nur wenn ein Property Flag geändert wurde
-                    if (!oParamOld.Equals(oParamNew))
+                    if (!oParamOld.Equals(oParamNew) && m_oChangeHistory != null)
                     {
                         m_oChangeHistory.AddEntry(DateTime.Now, oParamOld, oParamNew);
                     }
@@ -478,7 +478,10 @@ namespace GartarioWCFLibrary.Model
 
                     Param oPNew = new Param(oP);
 
-                    m_oChangeHistory.AddEntry(DateTime.Now, oPOld, oPNew);
+                    if (m_oChangeHistory != null)
+                    {
+                        m_oChangeHistory.AddEntry(DateTime.Now, oPOld, oPNew);
+                    }
 
                     // Actual-value parameters are logged to history but never mark the sub device
                     // as changed.
