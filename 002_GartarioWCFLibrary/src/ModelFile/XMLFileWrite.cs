@@ -396,10 +396,9 @@ namespace GartarioWCFLibrary.ModelFile
                         
                         strXElement = @"<Assembly ";
                         strXElement += "id=\"" + oLink.GetString() + "\" ";
-                        // Names, symbols and values are pasted into the markup text unescaped. A
-                        // quote, '<' or '&' in them makes XElement.Parse throw, and the whole
-                        // Params section is reported as Exception.
-                        strXElement += "Name=\"" + oParamAssembly.strInstanceName + "\" ";
+                        // Names and symbols are escaped before they are pasted into the markup
+                        // text, so a quote, '<' or '&' in them still parses.
+                        strXElement += "Name=\"" + System.Security.SecurityElement.Escape(oParamAssembly.strInstanceName) + "\" ";
                         strXElement += @"> </Assembly>";
 
                         oXElement2 = XElement.Parse(strXElement);
@@ -409,7 +408,7 @@ namespace GartarioWCFLibrary.ModelFile
                             oLink.uc5ParamID = oParam.ucParamID;
 
                             strXElement = @"<Param id=""" + oLink.GetString() + "\" ";
-                            strXElement += " Symbol=\"" + oParam.strSymbol + "\" ";
+                            strXElement += " Symbol=\"" + System.Security.SecurityElement.Escape(oParam.strSymbol) + "\" ";
                             strXElement += " Value=\"" + ValueToString(oParam.ulValue, oParam.oProperty) + "\" ";
                             strXElement += " Property=\"" + oParam.oProperty.ulProperty.ToString() + "\" ";
                             strXElement += " Default=\"" + ValueToString(oParam.ulDefault, oParam.oProperty) + "\" ";
@@ -1025,7 +1024,7 @@ namespace GartarioWCFLibrary.ModelFile
 
                 // The id and the base attributes always describe the old state of the parameter.
                 strXElement += " id=\"" + oParamChangeEntry.oParamOld.oLink.GetString() + "\" ";
-                strXElement += " Symbol=\"" + oParamChangeEntry.oParamOld.strSymbol + "\" ";
+                strXElement += " Symbol=\"" + System.Security.SecurityElement.Escape(oParamChangeEntry.oParamOld.strSymbol) + "\" ";
                 strXElement += " Value=\"" + ValueToString(oParamChangeEntry.oParamOld.ulValue, oParamChangeEntry.oParamOld.oProperty) + "\" ";
                 strXElement += " Property=\"" + oParamChangeEntry.oParamOld.oProperty.ulProperty.ToString() + "\" ";
                 strXElement += " Default=\"" + ValueToString(oParamChangeEntry.oParamOld.ulDefault, oParamChangeEntry.oParamOld.oProperty) + "\" ";
