@@ -51,6 +51,7 @@ namespace WelriRix
             // iConst counts every option, including null ones, so each Tag stays the option's
             // index in strResourceOptions. For example, options [A, null, C] get the tags 0 and 2.
             int iConst = 0;
+            m_bMessagesPresent = false;
 
             foreach (string iResourceString in m_oCurrentParam.strResourceOptions)
             {
