@@ -88,6 +88,8 @@ namespace WelriRix
                     {
                         // The popup and timer are recreated, and the unit label is rebound to the
                         // Param's current resource unit.
+                        valueChangedPopUp.IsOpen = false;
+                        popupTimer.Stop();
                         valueChangedPopUp = null;
                         popupTimer = null;
                         InitializeTextBoxHandler();
