@@ -178,11 +178,11 @@ namespace WelriRix
             // selected.
             if (SelectedSubDevice != null)
             {
-                foreach (DataRow objDataRow in SubDeviceDataTable.Rows)
+                foreach (DataRowView objDataRow in SubDeviceDataTable.DefaultView)
                 {
-                    if (((GartarioWCFLibrary.Model.SubDevice)objDataRow.ItemArray[3]).strLocation.Equals(SelectedSubDevice.strLocation))
+                    if (((GartarioWCFLibrary.Model.SubDevice)objDataRow.Row.ItemArray[3]).strLocation.Equals(SelectedSubDevice.strLocation))
                     {
-                        // RowCounter is the matched row's position in the table.
+                        // RowCounter is the matched row's position in the sorted view the grid shows.
                         ComparisonSelectionDataGrid.SelectedIndex = RowCounter;
                         break;
                     }
