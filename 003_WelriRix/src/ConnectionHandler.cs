@@ -74,12 +74,14 @@ namespace WelriRix
             var iReturnCode = App.MyModelAccess.ConnectServer(adress, port, username, password, domain);
 
             // The connection is recorded only if both the connect and SERVER_SIGNON succeed. If
-            // the sign-on fails, its code is returned and the status is left unchanged.
+            // the sign-on fails, the connection is closed again, its code is returned and the
+            // status is left unchanged.
             if (iReturnCode == ReturnCode.OK)
             {
                 var iOrderReturnCode = App.MyModelAccess.DoOrder("", new Link(), OrderCode.SERVER_SIGNON);
                 if (iOrderReturnCode != ReturnCode.OK)
                 {
+                    App.MyModelAccess.DisconnectServer();
                     return iOrderReturnCode;
                 }
 
