@@ -142,7 +142,14 @@ namespace WelriRix
                 {
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, (System.Action)(() =>
                     { 
-                        UpdateOnOff();
+                        try
+                        {
+                            UpdateOnOff();
+                        }
+                        catch (Exception myException)
+                        {
+                            Console.WriteLine("WPFClient: DataEntry_OnOff (Type:OnOff) Exception: " + myException.Message);
+                        }
                     })); // BeginInvoke.
                 }); // ThreadStart.
                 MyValueChangedDynamicContentThread.Name = _currentParam.strSymbol + "-DynamicContentValueChangedThread:OnOff-" + DateTime.Now.ToString();
