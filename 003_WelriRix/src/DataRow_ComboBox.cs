@@ -162,6 +162,8 @@ namespace WelriRix
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, (Action)delegate ()
                     {
                         //Sanity Check here -> on allparamschanged model can initiate cleanup before this event comes up. Yes i know its a bit dirty, but its okay for now.
+                        if (popupTimer != null) popupTimer.Stop();
+                        if (valueChangedPopUp != null) valueChangedPopUp.IsOpen = false;
                         valueChangedPopUp = null;
                         popupTimer = null;
 
