@@ -220,6 +220,8 @@ namespace WelriRix
                         {
                             // Dropped here because InitializeDataRow_ValueMinMax creates a new
                             // popup and timer.
+                            if (valueChangedPopUp != null) valueChangedPopUp.IsOpen = false;
+                            popupTimer?.Stop();
                             valueChangedPopUp = null;
                             popupTimer = null;
 
