@@ -927,17 +927,6 @@ namespace WelriRix
                 {
                     if (((DiagramSeriesData)firstLineSeries.Tag).nPosition > nPosition)
                     {
-                        for (int nLoop = m_listCharts[nChartNr].Series.Count - 1; nLoop >= nCounter; nLoop--)
-                        {
-                            if (nLoop == m_listCharts[nChartNr].Series.Count - 1)
-                            {
-                                m_listCharts[nChartNr].Series.Add(m_listCharts[nChartNr].Series[nLoop]);
-                            }
-                            else
-                            {
-                                m_listCharts[nChartNr].Series.Move(nLoop, nLoop + 1);
-                            }
-                        }
                         break;
                     }
                 }
@@ -1059,9 +1048,16 @@ namespace WelriRix
 
             List<ParamSetEntry> oParamSetEntryList = m_oCurrentActualValues.listParamSetEntry;
             addPointsToSeries(oSeries, oParamSetEntryList, oChart);
-            // This moves the append index for all series, so the next tick adds only entries newer
-            // than this load to every series.
-            m_nDatapointIndex = oParamSetEntryList.Count;
+            // Entries from m_nDatapointIndex on are appended to every series by the next tick, so
+            // while the full graph is off they are taken out of this series again.
+            if (m_oCkbFullGraph.IsChecked != true)
+            {
+                DiagramLiteDataSeries oNewData = (DiagramLiteDataSeries)oSeries.DataSeries;
+                for (int nPending = m_nDatapointIndex; nPending < oParamSetEntryList.Count && oNewData.Count > 0; nPending++)
+                {
+                    oNewData.RemoveAt(oNewData.Count - 1);
+                }
+            }
 
 
             Mouse.SetCursor(Cursors.Arrow);
