@@ -27,6 +27,7 @@ namespace WelriRix
         ParamLoggerView m_oCurrentParent = null;
         GartarioWCFLibrary.Model.Device m_oDevice = null;
         GartarioWCFLibrary.Model.SubDevice m_oSubDevice = null;
+        bool m_bHandlersDetached = false;
 
         string currentLocation;
         public string CurrentLocation { get { return currentLocation; } }
@@ -96,6 +97,8 @@ namespace WelriRix
             // clear events keep the table in step with it.
             currentChangeHistory.ChangeHistoryChanged +=new EventHandler(CurrentDataLogger_DataLoggerChanged);
             this.ParamLoggerDataGrid.SelectedCellsChanged += DataLoggerDataGrid_SelectedCellsChanged;
+            this.Loaded += ParamLoggerViewContent_Loaded;
+            this.Unloaded += ParamLoggerViewContent_Unloaded;
         }
 
         #endregion      // Constructor
@@ -288,7 +291,7 @@ namespace WelriRix
                 .Select((item, i) => new { Item = item, Index = (int?)i })
                 .Where(pair => pair.Item.intEntryID == myEntryIDInListParamSetEntry)
                 .Select(pair => pair.Index)
-                .First();
+                .FirstOrDefault();
 
             if (entryIndex != null)
             {
@@ -788,6 +791,24 @@ namespace WelriRix
             dataTable.Clear();
             FillDataTable();
             UpdateContent(currentDataEntryIndex);
+        }
+
+        private void ParamLoggerViewContent_Unloaded(object sender, RoutedEventArgs e)
+        {
+            App.MyLanguageHandler.LanguageChanged -= new Language.LanguageHandler.LanguageUpdatedHandler(ParamLoggerViewContent_LanguageChanged);
+            currentChangeHistory.ChangeHistoryChanged -= new EventHandler(CurrentDataLogger_DataLoggerChanged);
+            m_bHandlersDetached = true;
+        }
+
+        private void ParamLoggerViewContent_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (m_bHandlersDetached)
+            {
+                m_bHandlersDetached = false;
+                App.MyLanguageHandler.LanguageChanged += new Language.LanguageHandler.LanguageUpdatedHandler(ParamLoggerViewContent_LanguageChanged);
+                currentChangeHistory.ChangeHistoryChanged += new EventHandler(CurrentDataLogger_DataLoggerChanged);
+                ParamLoggerViewContent_LanguageChanged(this, null);
+            }
         }
 
         /// <summary>
