@@ -54,7 +54,7 @@ namespace WelriRix
         private String currentLocation;
 
         /// <summary>
-        /// Filled only by BuildParameterViewContent on the worker thread. Entries are only
+        /// Filled only by BuildParameterViewContent on the UI thread. Entries are only
         /// appended, and their order is the order of sections in the grid.
         /// </summary>
         private List<ParamListStruct> ParamAssemblyList = new List<ParamListStruct>();
@@ -180,6 +180,8 @@ namespace WelriRix
                 NotificationWindow myNote = null;
 
                 #region CurrentIconTreeViewItem
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate
+                {
                 //Load  all params if a custom device is selected.
                 if (CurrentParamExplorerItem.Content.GetType() == typeof(SubDevice)
                     && CurrentParamExplorerItem.Items.Count > 0)
@@ -263,6 +265,7 @@ namespace WelriRix
                     myParamListElement.ListElement = CurrentParamExplorerItem.Content;
                     this.ParamAssemblyList.Add(myParamListElement);
                 }
+                });
                 #endregion
 
                 #region List element iteration
@@ -885,6 +888,15 @@ namespace WelriRix
                 }
                 #endregion List element iteration
 
+                // Expand the GridSplitters with the number of rows in the Content-Grid.
+                this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate
+                {
+                    GridSplitter1.SetValue(Grid.RowSpanProperty, Math.Max(1, ParamContentGrid.RowDefinitions.Count));
+                    GridSplitter2.SetValue(Grid.RowSpanProperty, Math.Max(1, ParamContentGrid.RowDefinitions.Count));
+                    GridSplitter3.SetValue(Grid.RowSpanProperty, Math.Max(1, ParamContentGrid.RowDefinitions.Count));
+                    GridSplitter4.SetValue(Grid.RowSpanProperty, Math.Max(1, ParamContentGrid.RowDefinitions.Count));
+                });
+
                 //closes the notification window
                 if (myNote != null)
                 {
@@ -901,12 +913,6 @@ namespace WelriRix
             myBuildParameterViewContentThread.SetApartmentState(System.Threading.ApartmentState.STA);
             myBuildParameterViewContentThread.Name = "WPFClient: ParameterViewParamContentThread";
             myBuildParameterViewContentThread.Start();
-
-            // Expand the GridSplitters with the number of rows in the Content-Grid.
-            GridSplitter1.SetValue(Grid.RowSpanProperty, ParamContentGrid.Children.Count);
-            GridSplitter2.SetValue(Grid.RowSpanProperty, ParamContentGrid.Children.Count);
-            GridSplitter3.SetValue(Grid.RowSpanProperty, ParamContentGrid.Children.Count);
-            GridSplitter4.SetValue(Grid.RowSpanProperty, ParamContentGrid.Children.Count);
 
         }
 
