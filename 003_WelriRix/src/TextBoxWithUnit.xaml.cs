@@ -158,22 +158,22 @@ namespace WelriRix
                             m_oMaskedTextProvider = new MaskedTextProvider("9999", CultureInfo.CurrentCulture);
                             break;
                         case PropertyTyp.INT8:
-                            m_oMaskedTextProvider = new MaskedTextProvider("999999", CultureInfo.CurrentCulture);
+                            m_oMaskedTextProvider = new MaskedTextProvider("######", CultureInfo.CurrentCulture);
                             break;
                         case PropertyTyp.UINT16:
                             m_oMaskedTextProvider = new MaskedTextProvider("99999999999", CultureInfo.CurrentCulture);
                             break;
                         case PropertyTyp.INT16:
-                            m_oMaskedTextProvider = new MaskedTextProvider("999999999999999999999", CultureInfo.CurrentCulture);
+                            m_oMaskedTextProvider = new MaskedTextProvider("#####################", CultureInfo.CurrentCulture);
                             break;
                         case PropertyTyp.UINT32:
-                            m_oMaskedTextProvider = new MaskedTextProvider("#####", CultureInfo.CurrentCulture);
+                            m_oMaskedTextProvider = new MaskedTextProvider("##########", CultureInfo.CurrentCulture);
                             break;
                         case PropertyTyp.INT32:
-                            m_oMaskedTextProvider = new MaskedTextProvider("#######", CultureInfo.CurrentCulture);
+                            m_oMaskedTextProvider = new MaskedTextProvider("###########", CultureInfo.CurrentCulture);
                             break;
                         case PropertyTyp.UINT64:
-                            m_oMaskedTextProvider = new MaskedTextProvider("############", CultureInfo.CurrentCulture);
+                            m_oMaskedTextProvider = new MaskedTextProvider("####################", CultureInfo.CurrentCulture);
                             break;
                         case PropertyTyp.INT64:
                             m_oMaskedTextProvider = new MaskedTextProvider("#####################", CultureInfo.CurrentCulture);
