@@ -17,6 +17,7 @@ namespace WelriRix
             set
             {
                 m_strName = value;
+                OnPropertyChanged("strName");
             }
         }
         #endregion
