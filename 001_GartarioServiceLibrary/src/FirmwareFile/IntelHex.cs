@@ -189,8 +189,8 @@ namespace GartarioServiceLibrary.FirmwareFile
         {
             if (oFirmware.ulBootBlockAdr != (ulong)m_lAddressStart)
                 return ReturnCode.FirmwareLineAddress;
-            // Rejects the file when the stored program block ends at or before the image end.
-            if ((oFirmware.ulProgramBlockAdr + oFirmware.unProgramBlockLength) <= (ulong)m_lAddressEnd)
+            // Rejects the file when the stored program block ends before the image end.
+            if ((oFirmware.ulProgramBlockAdr + oFirmware.unProgramBlockLength) < (ulong)m_lAddressEnd)
                 return ReturnCode.FirmwareLineAddress;
             
             // Parses the boot block from the image. The firmware ID below depends on this step.
