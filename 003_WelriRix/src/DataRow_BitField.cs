@@ -226,6 +226,8 @@ namespace WelriRix
                 {
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, (System.Action)(() =>
                     {
+                        if (popupTimer != null) popupTimer.Stop();
+                        if (valueChangedPopUp != null) valueChangedPopUp.IsOpen = false;
                         valueChangedPopUp = null;
                         popupTimer = null;
                         try

@@ -297,6 +297,8 @@ namespace WelriRix
                     Dispatcher.BeginInvoke(DispatcherPriority.Normal, (System.Action)(() =>
                     {
                         // Initialization creates fresh instances to replace these.
+                        if (popupTimer != null) popupTimer.Stop();
+                        if (m_oValueChangedPopUp != null) m_oValueChangedPopUp.IsOpen = false;
                         m_oValueChangedPopUp = null;
                         popupTimer = null;
                         try
