@@ -590,12 +590,21 @@ namespace GartarioTests
             Assert.Equal(strShown ?? Convert.ToString(oValue), oParam.ValueToStringConverter(oValue));
         }
 
+        [Fact]
+        public void SignedPercentIsCheckedAgainstItsLimits()
+        {
+            // S16 (5 << 8) in BITS15_PERCENT (2 << 13), limits -32768 and 32767
+            Param oParam = new Param(new InfoParam { ulProperty = 0x4506u, ulMin = 0xFFFF8000UL, ulMax = 0x7FFFUL }, new Link("2_0_1_0_0"));
+            Assert.Equal(50f, oParam.StringToValueConverter("50", true));
+        }
+
         [Theory]
         [InlineData("00000001FF", ReturnCode.FirmwareLineNoColon)]
         [InlineData(":00000001FF:", ReturnCode.FirmwareLineToManyColon)]
         [InlineData(":000000 01FF", ReturnCode.FirmwareLineWrongChar)]
         [InlineData(":00000001FE", ReturnCode.FirmwareLineCRC)]
         [InlineData(":00000001F", ReturnCode.FirmwareLineLength)]
+        [InlineData(":0300000011", ReturnCode.FirmwareLineLength)]          // three data bytes announced, none there
         [InlineData(":00000002FE", ReturnCode.FirmwareLineTyp)]
         [InlineData(":0100000000FF", ReturnCode.FirmwareLineAddress)]      // data before the first type-04 record
         [InlineData(":020000040000FA\r\n:00000001FF", ReturnCode.OK)]

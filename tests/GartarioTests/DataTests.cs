@@ -92,6 +92,23 @@ namespace GartarioTests
         }
 
         [Theory]
+        [InlineData(8, ReturnCode.FirmwareError)]               // ends where the image ends: fits, on to the boot block
+        [InlineData(7, ReturnCode.FirmwareLineAddress)]         // ends before the image end
+        public void TheImageMustFitTheDevicesProgramBlock(byte ucProgramBlockLength, ReturnCode oExpected)
+        {
+            ReturnCode oRC;
+            IntelHexMemory oHex = LoadHex(HexLine(4, 0, 0x00, 0x01) + HexLine(0, 0x0000, 0, 0, 0, 0x40, 0, 0, 0, 0) + HexLine(1, 0), out oRC);
+            // flash layout: ID block, boot block at 0x10000, program block at 0x10000 with the length
+            byte[] aucFlash = new byte[36];
+            aucFlash[17] = 1;
+            aucFlash[29] = 1;
+            aucFlash[35] = ucProgramBlockLength;
+            GartarioServiceLibrary.Management.Model.Firmware oFirmware = new GartarioServiceLibrary.Management.Model.Firmware();
+            Assert.True(oFirmware.SetFlashStruct(aucFlash));
+            Assert.Equal(oExpected, oHex.CheckFirmware(oFirmware));
+        }
+
+        [Theory]
         [InlineData(":020000040001F9\r\n:0200000011223!\r\n", ReturnCode.FirmwareLineWrongChar)]
         [InlineData("020000040001F9\r\n02000000112200\r\n", ReturnCode.FirmwareLineNoColon)]
         [InlineData(":020000040001F9\r\n:02000000112200\r\n", ReturnCode.FirmwareLineCRC)]
