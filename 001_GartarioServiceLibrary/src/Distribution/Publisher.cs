@@ -132,9 +132,9 @@ namespace GartarioServiceLibrary.Distribution
                     Information oInformation;
 
                     oInformation = (Information)m_oInformationQueue.Dequeue();
-                    // Clients with version 0 never get type 128; such items are dropped and the
+                    // Clients with version 0 never get SendFunction; such items are dropped and the
                     // next one is taken.
-                    if ((m_unVersion <= 0) && (oInformation.m_unInfoTyp == 128u))
+                    if ((m_unVersion <= 0) && (oInformation.m_unInfoTyp == (uint)InformationTyp.SendFunction))
                     {
                         // Version 0 clients skip this information type
                         return GetNextInformation();

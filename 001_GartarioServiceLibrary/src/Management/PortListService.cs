@@ -61,13 +61,14 @@ namespace GartarioServiceLibrary.Management
         public ReturnReadParam ReadParam(string strPortName, Link oLink)
         {
             ReturnReadParam oReturnReadParam = new ReturnReadParam();
-            // 12290 is returned when the port is not open. 8194 is returned for an invalid link.
-            oReturnReadParam.m_unRC = 12290;
+            // Unknown_Port is returned when the port is not open, InformationLinkInvalid for an invalid
+            // link.
+            oReturnReadParam.m_unRC = (uint)ReturnCode.Unknown_Port;
 
             // A single-parameter read needs every link field set; 255 in any field is rejected.
             if (oLink == null || oLink.uc1GroupSubDeviceID == 255 || oLink.uc2SubDeviceInstance == 255 || oLink.uc3GroupParamAssemblyID == 255 || oLink.uc4ParamAssemblyInstance == 255 || oLink.uc5ParamID == 255)  // all invalid information are not allowed
             {
-                oReturnReadParam.m_unRC = 8194;
+                oReturnReadParam.m_unRC = (uint)ReturnCode.InformationLinkInvalid;
                 return oReturnReadParam;
             }
 
@@ -82,13 +83,13 @@ namespace GartarioServiceLibrary.Management
         public ReturnReadParamAssembly ReadParamAssembly(string strPortName, Link oLink)
         {
             ReturnReadParamAssembly oReturnReadParamAssembly = new ReturnReadParamAssembly();
-            oReturnReadParamAssembly.m_unRC = 12290;
+            oReturnReadParamAssembly.m_unRC = (uint)ReturnCode.Unknown_Port;
 
             // An assembly read needs the parameter ID to be exactly 255, because it addresses the
             // whole assembly rather than one parameter.
             if (oLink == null || oLink.uc1GroupSubDeviceID == 255 || oLink.uc2SubDeviceInstance == 255 || oLink.uc3GroupParamAssemblyID == 255 || oLink.uc4ParamAssemblyInstance == 255 || oLink.uc5ParamID != 255)  // all invalid information are not allowed
             {
-                oReturnReadParamAssembly.m_unRC = 8194;
+                oReturnReadParamAssembly.m_unRC = (uint)ReturnCode.InformationLinkInvalid;
                 return oReturnReadParamAssembly;
             }
 

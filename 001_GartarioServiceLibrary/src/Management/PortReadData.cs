@@ -95,7 +95,7 @@ namespace GartarioServiceLibrary.Management
             Device oDevice = new Device(oInfo, m_strPortName);
 
             // read firmware info
-            if (Array.IndexOf(oInfo.aucFC, (byte)0x40) >= 0) // check, if FW is supported
+            if (Array.IndexOf(oInfo.aucFC, (byte)FC.BOOTLOADER_Get_Status) >= 0) // check, if FW is supported
             {
                 Management.Model.Firmware oFirmware = ReadFirmware();
                 if (oFirmware == null)
@@ -118,7 +118,7 @@ namespace GartarioServiceLibrary.Management
             Link oLink = new Link();
             Telegram oTelRq = new Telegram(FC.ReadStructCS, oLink);
             oTelRq = SendTelegram(oTelRq);
-            if (oTelRq == null || oTelRq.GetStatus() != 0)
+            if (oTelRq == null || oTelRq.GetStatus() != ReturnCode.OK)
             {
                 return null;
             }
@@ -246,7 +246,7 @@ namespace GartarioServiceLibrary.Management
             // read structure of SubDevice
             Telegram oTelRq = new Telegram(FC.ReadStructCS, oLink);
             oTelRq = SendTelegram(oTelRq);
-            if (oTelRq == null || oTelRq.GetStatus() != 0)
+            if (oTelRq == null || oTelRq.GetStatus() != ReturnCode.OK)
             {
                 return null;
             }
@@ -346,7 +346,7 @@ namespace GartarioServiceLibrary.Management
             // read values
             Telegram oTelRq = new Telegram(FC.ReadStruct, oLink);
             oTelRq = SendTelegram(oTelRq);
-            if (oTelRq == null || oTelRq.GetStatus() != 0)
+            if (oTelRq == null || oTelRq.GetStatus() != ReturnCode.OK)
             {
                 return null;
             }
@@ -432,7 +432,7 @@ namespace GartarioServiceLibrary.Management
             GartarioServiceLibrary.Data.Link oLink = new GartarioServiceLibrary.Data.Link(oPA.oLink);
             Telegram oTelRq = new Telegram(FC.ReadParamAssemblyValue, oLink);
             oTelRq = SendTelegram(oTelRq);
-            if (oTelRq == null || oTelRq.GetStatus() != 0)
+            if (oTelRq == null || oTelRq.GetStatus() != ReturnCode.OK)
             {
                 return false;
             }

@@ -29,13 +29,13 @@ namespace GartarioServiceLibrary.Management
         }
 
         /// <summary>
-        /// Reads one parameter value. The result starts at return code 12296 and keeps it when the
+        /// Reads one parameter value. The result starts at return code Unknown_Param and keeps it when the
         /// link names no parameter known to this port.
         /// </summary>
         internal ReturnReadParam ReadParam(Link oLink)
         {
             ReturnReadParam oReturnReadParam = new ReturnReadParam();
-            oReturnReadParam.m_unRC = 12296;
+            oReturnReadParam.m_unRC = (uint)ReturnCode.Unknown_Param;
 
             Param oParam = GetParam(oLink);
             if (oParam == null)
@@ -44,7 +44,7 @@ namespace GartarioServiceLibrary.Management
             }
 
             // send telegram read param value from device
-            Telegram oTelegram = new Telegram((FC)(byte)5, oLink);
+            Telegram oTelegram = new Telegram(FC.READ_VALUE, oLink);
             // A null reply from SendTelegram is reported as ComPort_NotOpen, not as a device
             // error.
             oTelegram = SendTelegram(oTelegram);
@@ -91,12 +91,12 @@ namespace GartarioServiceLibrary.Management
 
         /// <summary>
         /// Reads every parameter of an assembly in one telegram. The result starts at return code
-        /// 12295 and keeps it when the link names no assembly known to this port.
+        /// Unknown_ParamAssembly and keeps it when the link names no assembly known to this port.
         /// </summary>
         internal ReturnReadParamAssembly ReadParamAssembly(Link oLink)
         {
             ReturnReadParamAssembly oReturnReadParamAssembly = new ReturnReadParamAssembly();
-            oReturnReadParamAssembly.m_unRC = 12295;
+            oReturnReadParamAssembly.m_unRC = (uint)ReturnCode.Unknown_ParamAssembly;
             ParamAssembly oParamAssembly;
 
             oParamAssembly = GetParamAssembly(oLink);
@@ -106,7 +106,7 @@ namespace GartarioServiceLibrary.Management
             }
 
             // send telegram read paramassembly values from device
-            Telegram oTelegram = new Telegram((FC)(byte)4, oLink);
+            Telegram oTelegram = new Telegram(FC.ReadParamAssemblyValue, oLink);
             oTelegram = SendTelegram(oTelegram);
             if (oTelegram == null)
             {
@@ -196,7 +196,7 @@ namespace GartarioServiceLibrary.Management
             // because the device takes a 4-byte value.
             byte[] aucValue = Helper.GetArrayFromInt((uint)oParam.CheckSigned(ulValue));
 
-            Telegram oTelegram = new Telegram((FC)(byte)17, oLink, (ushort)(byte)aucValue.Length, aucValue);
+            Telegram oTelegram = new Telegram(FC.WRITE_VALUE, oLink, (ushort)aucValue.Length, aucValue);
             oTelegram = SendTelegram(oTelegram);
             if (oTelegram == null)
             {
@@ -254,14 +254,14 @@ namespace GartarioServiceLibrary.Management
             eRC = oTelegram.GetStatus();
 
             // Ask reset status for TA reset connections
-            if (m_oDevice.aoFC.Contains((FC)(byte)127))
+            if (m_oDevice.aoFC.Contains((FC)127))
             {
                 if (eRC == ReturnCode.OK || eRC == ReturnCode.CommandStarted || eRC == ReturnCode.CommandRunning)
                 {
                     for (iTryReset = 0; iTryReset < 30; iTryReset++)
                     {
                         Thread.Sleep(100);
-                        oTelegram = new Telegram((FC)(byte)127);
+                        oTelegram = new Telegram((FC)127);
                         oTelegram = SendTelegram(oTelegram);
                         if (oTelegram == null)
                         {
@@ -302,7 +302,7 @@ namespace GartarioServiceLibrary.Management
         {
             int iTryReset;
 
-            Telegram oTelegram = new Telegram((FC)(byte)126, (ushort)aucCS.Length, aucCS);
+            Telegram oTelegram = new Telegram((FC)126, (ushort)aucCS.Length, aucCS);
 
             oTelegram = SendTelegram(oTelegram);
             if (oTelegram == null)
@@ -312,14 +312,14 @@ namespace GartarioServiceLibrary.Management
             ReturnCode eRC = oTelegram.GetStatus();
 
             // Ask reset status for TA reset connections
-            if (m_oDevice.aoFC.Contains((FC)(byte)127))
+            if (m_oDevice.aoFC.Contains((FC)127))
             {
                 if (eRC == ReturnCode.OK || eRC == ReturnCode.CommandStarted || eRC == ReturnCode.CommandRunning)
                 {
                     for (iTryReset = 0; iTryReset < 30; iTryReset++)
                     {
                         Thread.Sleep(100);
-                        oTelegram = new Telegram((FC)(byte)127);
+                        oTelegram = new Telegram((FC)127);
                         oTelegram = SendTelegram(oTelegram);
                         if (oTelegram == null)
                         {
