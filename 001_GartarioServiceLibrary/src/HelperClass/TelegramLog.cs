@@ -159,24 +159,21 @@ namespace GartarioServiceLibrary.HelperClass
         }
 
         /// <summary>
-        /// Writes every port's queue. Always returns null.
+        /// Writes every port's queue.
         /// </summary>
-        private static string GetNextInformation()
+        private static void WriteAllLogFiles()
         {
-            string strReturn = null;
             foreach (TelegramLogFile oTelegramLogFile in listTelegramLogFile)
             {
                 WriteInfo(oTelegramLogFile);
             }
-
-            return strReturn;
         }
 
         private static void ThreadLoop()
         {
             while (s_bContinue)
             {
-                GetNextInformation();
+                WriteAllLogFiles();
                 try
                 {
                     if (s_bContinue)

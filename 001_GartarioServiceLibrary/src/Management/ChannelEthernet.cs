@@ -247,7 +247,7 @@ namespace GartarioServiceLibrary.Management
                     // to the telegram; the stream read timeout ends a silent peer by throwing.
                     do
                     {
-                        nRead = Convert.ToInt32(m_oServerStream.Read(aucBuffer, 0, 1));
+                        nRead = m_oServerStream.Read(aucBuffer, 0, 1);
 
                         if (nRead > 0)
                         {

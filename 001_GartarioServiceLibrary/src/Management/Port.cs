@@ -297,12 +297,6 @@ namespace GartarioServiceLibrary.Management
 				TelegramLog.WriteError(m_strPortName, "ReadDeviceNumber wrong Data length\n");
 				return null;
 			}
-			byte[] anDeviceNumberMinimal = new byte[anDeviceNumber.Length];
-
-			for (int ndx = 0; ndx < anDeviceNumber.Length; ndx++)
-			{
-				anDeviceNumberMinimal[ndx] = anDeviceNumber[ndx];
-			}
 			return anDeviceNumber;
 		}
 

@@ -41,7 +41,7 @@ namespace GartarioServiceLibrary.Management
             // state.
             byte[] aucData = new byte[2];
             aucData[0] = (byte)oChangeState;
-            Telegram oTelRq = new Telegram(FC.ClearChangeState, oLink, (UInt16)1, aucData);
+            Telegram oTelRq = new Telegram(FC.ClearChangeState, oLink, 1, aucData);
             oTelRq = SendTelegram(oTelRq);
         }
 
@@ -562,7 +562,7 @@ namespace GartarioServiceLibrary.Management
             }
             // The answer must list exactly the parameters in listLink, in the same order with the
             // same IDs.
-            if (oSD.oDataLogger.listLink.Count != (int)iCount)
+            if (oSD.oDataLogger.listLink.Count != iCount)
             {
                 return false;
             }

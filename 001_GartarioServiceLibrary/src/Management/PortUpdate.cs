@@ -521,7 +521,6 @@ namespace GartarioServiceLibrary.Management
                             m_anErrorCount[(int)UpdateState.US_START_BOOTLOADER] = 0;
                             m_oFileUpdate.SetDateTime();
                             m_oFileUpdate = null; 
-                            m_oFileUpdate = null; 
                             m_oIntelHex = null;
                             m_bUpdate = false;
                             RemoveAllGroupSubDevice();

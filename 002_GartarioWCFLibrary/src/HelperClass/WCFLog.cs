@@ -163,15 +163,12 @@ namespace GartarioWCFLibrary.HelperClass
             }
         }
 
-        static string GetNextInformation()
+        static void WriteAllLogFiles()
         {
-            String strResult = null;
-
             foreach (WCFLogFile oWCFLogFile in listWCFLogFile)
             {
                 WriteInfo(oWCFLogFile);
             }
-            return strResult;
         }
 
         /// <summary>
@@ -182,7 +179,7 @@ namespace GartarioWCFLibrary.HelperClass
         {
             while (s_bContinue)
             {
-                WCFLog.GetNextInformation();
+                WCFLog.WriteAllLogFiles();
                 try
                 {
                     if (s_bContinue)
