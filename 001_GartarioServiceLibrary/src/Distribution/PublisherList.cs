@@ -15,9 +15,9 @@ namespace GartarioServiceLibrary.Distribution
     {
       if (oPublisher != null)
       {
-        lock (s_oPublisherList)
+        lock (m_oPublisherList)
         {
-          s_oPublisherList.Add(oPublisher);
+          m_oPublisherList.Add(oPublisher);
         }
         Server.s_oPortList.InformAll(oPublisher);
       }
@@ -27,9 +27,9 @@ namespace GartarioServiceLibrary.Distribution
     {
       if (oPublisher != null)
       {
-        lock (s_oPublisherList)
+        lock (m_oPublisherList)
         {
-          s_oPublisherList.Remove(oPublisher);
+          m_oPublisherList.Remove(oPublisher);
         }
       }
     }
@@ -42,7 +42,7 @@ namespace GartarioServiceLibrary.Distribution
     {
       Information _oInformation = new Information();
 
-      s_oInformLogFile.AddInfo(oInfoTyp, strPortName, oLink, oObject, oPublisher);
+      m_oInformLogFile.AddInfo(oInfoTyp, strPortName, oLink, oObject, oPublisher);
       _oInformation.m_unInfoTyp = (uint)oInfoTyp;
       _oInformation.m_strPortName = strPortName;
       if (oLink == null)
@@ -133,11 +133,11 @@ namespace GartarioServiceLibrary.Distribution
     /// </summary>
     private void AddInformation(Information oInformation, Publisher oPublisher)
     {
-      lock (s_oPublisherList)
+      lock (m_oPublisherList)
       {
         if (oPublisher == null)
         {
-          foreach (Publisher _oPublisher in s_oPublisherList)
+          foreach (Publisher _oPublisher in m_oPublisherList)
           {
             _oPublisher.AddInformation(oInformation);
           }
@@ -149,7 +149,7 @@ namespace GartarioServiceLibrary.Distribution
       }
     }
 
-    private List<Publisher> s_oPublisherList = new List<Publisher>();
-    private InformLogFile s_oInformLogFile = new InformLogFile();
+    private List<Publisher> m_oPublisherList = new List<Publisher>();
+    private InformLogFile m_oInformLogFile = new InformLogFile();
   }
 } // namespace GartarioServiceLibrary.Distribution

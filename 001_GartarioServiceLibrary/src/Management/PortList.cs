@@ -145,13 +145,13 @@ namespace GartarioServiceLibrary.Management
 			}
 		}
 
-		public void CheckVirtualIsOpen(string strPortName, byte m_ucFirstSubDevice, string strProcessName )
+		public void CheckVirtualIsOpen(string strPortName, byte ucFirstSubDevice, string strProcessName )
 		{
 			List<PortInformation> oPortList = new List<PortInformation>();
 			PortInformation oPort = new PortInformation();
 
 			oPort.m_strPortName = strPortName;
-			oPort.m_ucFirstSubDevice = m_ucFirstSubDevice;
+			oPort.m_ucFirstSubDevice = ucFirstSubDevice;
 			oPort.m_strProcessName = strProcessName;
 			oPortList.Add(oPort);
 			lock (m_oLock)

@@ -54,7 +54,7 @@ namespace GartarioServiceLibrary.Management
             byte[] aucByte;
             byte[] aucGroupSubDeviceName;
             int iByte, iCountDataIn, iPos;
-            bool bReadFC = false;
+            bool bBootMode = false;
 
             // create return structure with DeviceNumber
             InfoDevice oInfo = new InfoDevice();
@@ -64,8 +64,8 @@ namespace GartarioServiceLibrary.Management
             if (aucByte == null)
             {
                 // try if firmware in boot mode
-                bReadFC = IsFirmwareInBootMode();
-                if (!bReadFC)
+                bBootMode = IsFirmwareInBootMode();
+                if (!bBootMode)
                 {
                     return null;
                 }
@@ -79,7 +79,7 @@ namespace GartarioServiceLibrary.Management
             oInfo.aucFC = ReadFC(new Link());
             if (oInfo.aucFC == null)
             {
-                if (bReadFC)
+                if (bBootMode)
                 {
                     // This fallback FC list is used only in boot mode. It contains 0x40, so the
                     // firmware read below still runs.
@@ -106,7 +106,7 @@ namespace GartarioServiceLibrary.Management
             }
 
             // if boot mode is active, skip reading remaining configuration
-            if (bReadFC || (oDevice.oFirmware != null && (oDevice.oFirmware.oFirmwareState & FirmwareState.POWER) > 0))
+            if (bBootMode || (oDevice.oFirmware != null && (oDevice.oFirmware.oFirmwareState & FirmwareState.POWER) > 0))
             {
                 return oDevice;
             }
@@ -508,7 +508,7 @@ namespace GartarioServiceLibrary.Management
         /// <returns>True if Datalogger is read</returns>
         internal bool ReadDataLoggerEntry(Management.Model.SubDevice oSD)
         {
-            UInt64 uiParamID;
+            UInt64 ulValue;
             byte[] aucData;
             int iCount, iPos;
             Management.Model.ParamSetEntry oParamSetEntry;
@@ -575,8 +575,8 @@ namespace GartarioServiceLibrary.Management
                 {
                     return false;
                 }
-                uiParamID = Helper.GetIntFromArray(aucData, iPos);
-                auiValue[i] = uiParamID;
+                ulValue = Helper.GetIntFromArray(aucData, iPos);
+                auiValue[i] = ulValue;
                 iPos += 4;
                 i++;
                 // Only the group and instance of the logger links are copied into the Link used

@@ -134,8 +134,8 @@ namespace GartarioServiceLibrary.Management
             int iPosIn = 0;
             // The reply layout is a count byte followed by that many 5-byte entries (1 byte ID, 4
             // bytes value), so 3 entries need 1 + 3*5 = 16 bytes.
-            int aucLength = aucDataIn[iPosIn++];
-            if (aucDataIn.Length != 1 + aucLength * 5)
+            int nCount = aucDataIn[iPosIn++];
+            if (aucDataIn.Length != 1 + nCount * 5)
             {
                 oReturnReadParamAssembly.m_unRC = (uint)ReturnCode.Data;
                 return oReturnReadParamAssembly;
@@ -151,13 +151,13 @@ namespace GartarioServiceLibrary.Management
                     oReturnReadParamAssembly.m_aucParamID = new byte[oParamAssembly.listParam.Count];
                     oReturnReadParamAssembly.m_aulValue = new ulong[oParamAssembly.listParam.Count];
 
-                    if (oParamAssembly.listParam.Count != aucLength)
+                    if (oParamAssembly.listParam.Count != nCount)
                     {
                         oReturnReadParamAssembly.m_unRC = (uint)ReturnCode.Data;
                         return oReturnReadParamAssembly;
                     }
 
-                    for (int ii = 0; ii < aucLength; ii++)
+                    for (int ii = 0; ii < nCount; ii++)
                     {
                         // The link's parameter ID is overwritten with each received ID, so after
                         // the loop the caller's link points at the last parameter read.

@@ -32,7 +32,7 @@ namespace GartarioServiceLibrary.Management
         /// <summary>
         /// Last code and percent sent to clients, so UpdateInform can drop repeats.
         /// </summary>
-        private ReturnCode      m_strInformRC;
+        private ReturnCode      m_oInformRC;
         private byte            m_ucInformPercent;
 
         public bool bUpdate { get { return m_bUpdate; } }
@@ -372,7 +372,7 @@ namespace GartarioServiceLibrary.Management
             IntelHexMemory oIntelHex = new IntelHexMemory();
             ReturnCode oRC = oIntelHex.LoadFile(oFileUpdate);
 
-            m_strInformRC = ReturnCode.OK;
+            m_oInformRC = ReturnCode.OK;
             m_ucInformPercent = 0;
 
             // If loading fails, m_oIntelHex stays null, and the next UpdateLoop ends with
@@ -618,9 +618,9 @@ namespace GartarioServiceLibrary.Management
         {
             // Erase is polled every 100 ms, but clients are informed only when the code or the
             // whole percent changes.
-            if ((m_strInformRC == oInformRC) && (m_ucInformPercent == ucInformPercent)) return;
+            if ((m_oInformRC == oInformRC) && (m_ucInformPercent == ucInformPercent)) return;
 
-            m_strInformRC = oInformRC;
+            m_oInformRC = oInformRC;
             m_ucInformPercent = ucInformPercent;
 
             m_oInform.InformUpdateFirmware(m_strPortName, oInformRC, ucInformPercent, null);

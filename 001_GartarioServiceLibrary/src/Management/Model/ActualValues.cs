@@ -15,7 +15,7 @@ namespace GartarioServiceLibrary.Management.Model
     public class ActualValuesTelegram
     {
         public Link oLink;
-        public int unAssemblyParamCount;
+        public int nAssemblyParamCount;
         public List<int> listPos;
         public int nDataSetPos;
     }

@@ -30,7 +30,8 @@ namespace GartarioServiceLibrary.Service.WCF
 
 
         /// <summary>
-        /// Seven counters, not used by the code shown here.
+        /// One retry counter per update step; PortUpdate takes this array over, so the counts
+        /// carry over when an update is started again.
         /// </summary>
         public int[] m_anErrorCount = new Int32[7];
 
