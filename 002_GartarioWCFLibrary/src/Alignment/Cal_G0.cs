@@ -289,7 +289,7 @@ namespace GartarioWCFLibrary.Alignment
             // is written to the device as it is.
             fValue = (float)(fAV / (fActualValue / 1.0));
 
-			oReturnCode = Alignment.s_oModelAccess.WriteParam(this.m_strLocation, oScale, (float)fValue);
+			oReturnCode = Alignment.s_oModelAccess.WriteParam(this.m_strLocation, oScale, fValue);
 
 			if (HelperClass.Helper.IsError(oReturnCode))
 				return oReturnCode;

@@ -1048,14 +1048,14 @@ namespace GartarioWCFLibrary.ExternalController
                                                 // The six MAC bytes are split into two 24-bit words,
                                                 // lowest byte first. For example, 00-11-22-33-44-55
                                                 // gives 0x221100, then 0x554433.
-                                                ulong ulValueMac = (ulong)(((((((ulong)aucMac[2] << 8) + aucMac[1]) << 8) + aucMac[0])));
+                                                ulong ulValueMac = ((((ulong)aucMac[2] << 8) + aucMac[1]) << 8) + aucMac[0];
                                                 oList.Add(ulValueMac);
-                                                ulValueMac = (ulong)(((((((ulong)aucMac[5] << 8) + aucMac[4]) << 8) + aucMac[3])));
+                                                ulValueMac = ((((ulong)aucMac[5] << 8) + aucMac[4]) << 8) + aucMac[3];
                                                 oList.Add(ulValueMac);
                                                 break;
                                             case PropertyUnit.IP:
                                                 byte[] aucIP = ((IPAddress)oValue).GetAddressBytes();
-                                                ulong ulIP = (ulong)(((((((((ulong)aucIP[3] << 8) + aucIP[2]) << 8) + aucIP[1]) << 8) + aucIP[0])));
+                                                ulong ulIP = ((((((ulong)aucIP[3] << 8) + aucIP[2]) << 8) + aucIP[1]) << 8) + aucIP[0];
                                                 oList.Add(ulIP);
                                                 break;
                                             default:

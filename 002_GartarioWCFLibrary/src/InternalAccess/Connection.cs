@@ -366,10 +366,9 @@ namespace GartarioWCFLibrary.InternalAccess
                     // manchmal direkt in..dll.config, manchmal auch "config".
 
                     Assembly oAssembly = Assembly.GetExecutingAssembly();
-                    System.IO.Stream oStream = oAssembly.GetManifestResourceStream("Namespace.Resources.app.config");
                     // If this resource name is not embedded, the stream is null and the
                     // BinaryReader constructor throws.
-                    oStream = oAssembly.GetManifestResourceStream("GartarioWCFLibrary.Resources.app.config");
+                    System.IO.Stream oStream = oAssembly.GetManifestResourceStream("GartarioWCFLibrary.Resources.app.config");
                     using (System.IO.BinaryReader br = new System.IO.BinaryReader(oStream))
                     {
                         // OpenMappedExeConfiguration reads only from a file path, so the embedded

@@ -782,7 +782,7 @@ namespace GartarioWCFLibrary.Model
 			    foreach (Param oP in oPA.listParam)
 			    {
 				    Property oProp = oP.oProperty;
-				    if ((byte)oProp.oTyp < 10
+				    if (oProp.oTyp < PropertyTyp.CHAR_START
 				        && oProp.oUnit != PropertyUnit.IP
 				        && oProp.oUnit != PropertyUnit.BITFIELD)
 				    {

@@ -602,8 +602,7 @@ namespace GartarioWCFLibrary.Model {
                         case PropertyUnit.TIME_UTC:
                             // Seconds since 1970-01-01, with DateTimeKind Unspecified. Example:
                             // 86400 gives 1970-01-02 00:00:00.
-                            DateTime tmpDateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds((double)ulIn);
-                            return tmpDateTime;
+                            return new DateTime(1970, 1, 1, 0, 0, 0, 0).AddSeconds((double)ulIn);
                         case PropertyUnit.IP:
                             return new IPAddress((long)ulIn);
                         case PropertyUnit.BITS15_PERCENT:
@@ -667,14 +666,12 @@ namespace GartarioWCFLibrary.Model {
             UInt64 ulTemp;
             UInt64 ulMaxTemp;
             char[] cNew;
-            char[] cTemp = new char[8];
             ulMaxTemp = oP.ulMax;
             ulTemp = bDefault ? oP.m_ulDefault : oP.ulValue;
             while (ulMaxTemp > 0) {
                 ulMaxTemp >>= 8;
                 iCounter++;
             }
-            cTemp = new char[iCounter];
             cNew = new char[acIn.Length + iCounter];
             for (iTemp = 0; iTemp < acIn.Length; iTemp++) {
                 cNew[iTemp] = acIn[iTemp];

@@ -64,13 +64,13 @@ namespace GartarioWCFLibrary.Model
         public PropertyTyp oTyp
         {
             // Five bits give type values 0-31. Example: 0x0300 yields (0x0300 >> 8) & 0x1F = 3.
-            get { return (PropertyTyp)(byte)((m_ulProperty >> 8) & 0x1F); }
+            get { return (PropertyTyp)((m_ulProperty >> 8) & 0x1F); }
         }
 
         public PropertyUnit oUnit
         {
             // Six bits give unit values 0-63. Example: 0x4000 yields (0x4000 >> 13) & 0x3F = 2.
-            get { return (PropertyUnit)(byte)((m_ulProperty >> 13) & 0x3F); }
+            get { return (PropertyUnit)((m_ulProperty >> 13) & 0x3F); }
         }
 
         /// <summary>

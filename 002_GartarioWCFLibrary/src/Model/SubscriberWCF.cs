@@ -151,9 +151,9 @@ namespace GartarioWCFLibrary.Model
             // or throws still counts as the last information received.
             AllData.oDateTimeLastInfo = DateTime.Now;
 
-            // The wire value is unsigned and is cast through int to the local enum. Values with no
+            // The wire value is cast to the local enum. Values with no
             // matching case, including SendFunction, fall to default and change nothing.
-            switch ((InformationTyp)(int)oInformation.m_unInfoTyp)
+            switch ((InformationTyp)oInformation.m_unInfoTyp)
             {
                 case InformationTyp.AddPort:
                     // AddPort raises a model event unconditionally. Most other add and remove
@@ -452,11 +452,11 @@ namespace GartarioWCFLibrary.Model
         {
             // There is no null check, so a null notification throws here, unlike in
             // NewInformation.
-            string strLog = ((InformationTyp)(int)oInformation.m_unInfoTyp).ToString();
+            string strLog = ((InformationTyp)oInformation.m_unInfoTyp).ToString();
 
             // This switch mirrors NewInformation's lookups but never changes the model. Types that
             // have no case here are logged with just the enum name.
-            switch ((InformationTyp)(int)oInformation.m_unInfoTyp)
+            switch ((InformationTyp)oInformation.m_unInfoTyp)
             {
                 case InformationTyp.AddPort:
                     // For AddPort and RemovePort, the link is logged even though those cases act
@@ -825,7 +825,7 @@ namespace GartarioWCFLibrary.Model
             GartarioWCFLibrary.GartarioServiceReference.InfoOther oInfoOther = (GartarioWCFLibrary.GartarioServiceReference.InfoOther)(oInformation.m_oObject);
 
             // Other-info types besides AddFirmware and UpdateFirmware are ignored.
-            InfoOtherTyp oInfoOtherTyp = (InfoOtherTyp)(int)(oInfoOther.m_unInfoOtherTyp);
+            InfoOtherTyp oInfoOtherTyp = (InfoOtherTyp)oInfoOther.m_unInfoOtherTyp;
             if (oInfoOtherTyp == InfoOtherTyp.AddFirmware)
             {
                 Device oDevice = AllData.m_oLocationList.GetDevice(oInformation.m_strPortName);

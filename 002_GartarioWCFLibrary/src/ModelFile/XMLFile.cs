@@ -103,7 +103,6 @@ namespace GartarioWCFLibrary.ModelFile
 
             //Arrays
             string[] aLinks = strLinks.Split(';');
-            byte[][] abyLinks = new byte[aLinks.Count()][];
 
             //loop for link string list
             foreach (string strLink in aLinks)

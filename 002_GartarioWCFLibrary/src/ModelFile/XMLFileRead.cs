@@ -119,7 +119,7 @@ namespace GartarioWCFLibrary.ModelFile
                     
                     oInformation = new GartarioWCFLibrary.GartarioServiceReference.Information();
                     oInformation.m_strPortName = strFilePath;
-                    oInformation.m_unInfoTyp = 240;
+                    oInformation.m_unInfoTyp = (uint)GartarioWCFLibrary.ParsingCode.InformationTyp.DeviceRefresh;
                     oInformation.m_oObject = null;
                     m_oSubscriberWCF.NewInformation(oInformation);
                 }
@@ -127,10 +127,10 @@ namespace GartarioWCFLibrary.ModelFile
             catch (Exception ex)
 			{
                 Helper.ConsoleWriteLine("Exception XMLFileRead.ReadDeviceFromXML: " + ex.Message);
-				// A failed load is signalled to the client with info type 1 for this path before
+				// A failed load is signalled to the client with PORT_CLOSE for this path before
 				// the stream is closed.
 				oInformation = new GartarioWCFLibrary.GartarioServiceReference.Information();
-				oInformation.m_unInfoTyp = 1;
+				oInformation.m_unInfoTyp = (uint)InfoLevel.PORT_CLOSE;
 				oInformation.m_strPortName = strFilePath;
 				oInformation.m_oObject = null;
 				m_oSubscriberWCF.NewInformation(oInformation);

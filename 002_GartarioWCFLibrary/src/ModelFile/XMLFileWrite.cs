@@ -168,9 +168,8 @@ namespace GartarioWCFLibrary.ModelFile
             XAttribute oXVersion = m_oXElement.Attribute("Version");
             if (oXVersion != null)
             {
-                XAttribute oXVers = oXVersion;
                 DateTime oDateTime = BuildDateTime.GetBuildDateTime(Assembly.GetExecutingAssembly());
-                oXVers.Value = oDateTime.ToShortDateString();
+                oXVersion.Value = oDateTime.ToShortDateString();
             }
 
             // 0xFF works as a wildcard at each level of the link. 0xFF in the group ID exports
