@@ -481,7 +481,7 @@ namespace GartarioWCFLibrary.Alignment
             // The raw setpoint reading is an integer count whose full scale is 0x8000. It is
             // converted to units as m_fMaxValue * count / 0x8000.
             long lOutputMax = 0x8000;
-            float fValue2 = 1f;
+            float fAV = 1f;
             float fActualValue;
 			GartarioServiceReference.ReturnReadParam oReturnReadParam;
 			SignalSP oSignalSP = null;
@@ -501,7 +501,7 @@ namespace GartarioWCFLibrary.Alignment
 
             Thread.Sleep(iTimeWait);
 
-            oReturnCode = GetAV(oSignalSP, ref fValue2);
+            oReturnCode = GetAV(oSignalSP, ref fAV);
 
             if (HelperClass.Helper.IsError(oReturnCode))
 				return oReturnCode;
@@ -517,7 +517,7 @@ namespace GartarioWCFLibrary.Alignment
             // decoded as F32.
             fActualValue = (float)oReturnReadParam.m_ulValue;
 
-            oReturnCode = this.CheckToleranceRel(fValue2, oSignalSP.m_fMaxValue * fActualValue / lOutputMax, dStartMaxRel);
+            oReturnCode = this.CheckToleranceRel(fAV, oSignalSP.m_fMaxValue * fActualValue / lOutputMax, dStartMaxRel);
 
             if (HelperClass.Helper.IsError(oReturnCode))
                 return Model.ReturnCode.IOSignalToHiRelStart;
@@ -525,7 +525,7 @@ namespace GartarioWCFLibrary.Alignment
             // The gain maps the measured count onto the reference. For example, a max of 10, a
             // reference of 5 and a count of 16000 give 5/10*32768/16000 = 1.024. A count of zero
             // would divide by zero.
-            fValue = fValue2 / oSignalSP.m_fMaxValue * lOutputMax / fActualValue;
+            fValue = fAV / oSignalSP.m_fMaxValue * lOutputMax / fActualValue;
 
 			oReturnCode = Alignment.s_oModelAccess.WriteParam(this.m_strLocation, oSignalSP.m_oSPCal, fValue);
 
@@ -534,7 +534,7 @@ namespace GartarioWCFLibrary.Alignment
 
 			Thread.Sleep(iTimeWait);
 
-            oReturnCode = GetAV(oSignalSP, ref fValue2);
+            oReturnCode = GetAV(oSignalSP, ref fAV);
 
             if (HelperClass.Helper.IsError(oReturnCode))
 				return oReturnCode;
@@ -548,7 +548,7 @@ namespace GartarioWCFLibrary.Alignment
 
             fActualValue = (float)oReturnReadParam.m_ulValue;
 
-            oReturnCode = this.CheckToleranceRel(fValue2, oSignalSP.m_fMaxValue * fActualValue / lOutputMax, dEndMaxRel);
+            oReturnCode = this.CheckToleranceRel(fAV, oSignalSP.m_fMaxValue * fActualValue / lOutputMax, dEndMaxRel);
 
             if (HelperClass.Helper.IsError(oReturnCode))
 				return Model.ReturnCode.IOSignalToHiRelEnd;

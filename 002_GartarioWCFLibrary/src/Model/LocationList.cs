@@ -165,7 +165,7 @@ namespace GartarioWCFLibrary.Model {
         /// true if at least one entry was removed.
         /// </summary>
         internal bool RemoveAllPorts(string strStartsWith = null) {
-            bool bisRemote = false;
+            bool bRemoved = false;
             bool bChanged = true;
             lock (m_listLocation) {
                 while (bChanged) {
@@ -182,13 +182,13 @@ namespace GartarioWCFLibrary.Model {
                         }
                         if (bChanged) {
                             m_listLocation.Remove(oL);
-                            bisRemote = true;
+                            bRemoved = true;
                             break;
                         }
                     }
                 }
             }
-            return bisRemote;
+            return bRemoved;
         }
         #endregion
     }

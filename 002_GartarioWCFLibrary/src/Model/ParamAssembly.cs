@@ -54,17 +54,17 @@ namespace GartarioWCFLibrary.Model
             // parameters are added; the Param objects themselves are shared.
             get
             {
-                List<Param> List = new List<Param>();
+                List<Param> listReturn = new List<Param>();
 
                 lock (m_listParam)
                 {
                     foreach (Param oParam in m_listParam)
                     {
-                        List.Add(oParam);
+                        listReturn.Add(oParam);
                     }
                 }
 
-                return List;
+                return listReturn;
             }
         }
 

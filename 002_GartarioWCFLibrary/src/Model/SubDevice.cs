@@ -84,17 +84,17 @@ namespace GartarioWCFLibrary.Model
         {
             get
             {
-                List<GroupParamAssembly> List = new List<GroupParamAssembly>();
+                List<GroupParamAssembly> listReturn = new List<GroupParamAssembly>();
 
                 lock (m_listGroupParamAssembly)
                 {
                     foreach (GroupParamAssembly oGroupParamAssembly in m_listGroupParamAssembly)
                     {
-                        List.Add(oGroupParamAssembly);
+                        listReturn.Add(oGroupParamAssembly);
                     }
                 }
 
-                return List;
+                return listReturn;
             }
         }
 

@@ -150,7 +150,7 @@ namespace GartarioWCFLibrary.ModelFile
             int[] aiValue = new int[7];
             // This stays true only while every part parsed. A single -1 sends parsing to the
             // exact-format fallback below.
-            bool bError = true;
+            bool bAllParsed = true;
             try
             {
                 aiValue[0] = StringToDateTimePart(strDateTime, 0, 4);
@@ -164,10 +164,10 @@ namespace GartarioWCFLibrary.ModelFile
                 {
                     if (i < 0)
                     {
-                        bError = false;
+                        bAllParsed = false;
                     }
                 }
-                if (bError)
+                if (bAllParsed)
                 {
                     // An out-of-range part, such as month 13, throws here. The exception is
                     // swallowed and the fallback is tried.

@@ -830,7 +830,7 @@ namespace GartarioWCFLibrary.ModelFile
             // try, so a failing chart is logged and skipped while the others are still written.
             int nEntry = 3;
             String strXElement;
-            XElement oXElementComment;
+            XElement oXElementChart;
             for (int i = 0; i < nEntry; i++)
             {
                 try
@@ -847,11 +847,11 @@ namespace GartarioWCFLibrary.ModelFile
                     }
                     strXElement += @"> </Chart>";
 
-                    oXElementComment = XElement.Parse(strXElement);
+                    oXElementChart = XElement.Parse(strXElement);
 
-                    oXElementComment = AddAxisEntrys(oXElementComment, oDiagram.oCharts[i]);
+                    oXElementChart = AddAxisEntrys(oXElementChart, oDiagram.oCharts[i]);
 
-                    oXElement.Add(oXElementComment);
+                    oXElement.Add(oXElementChart);
                 }
                 catch (Exception e)
                 {
@@ -887,7 +887,7 @@ namespace GartarioWCFLibrary.ModelFile
             // already added.
             int nEntry = 2;
             String strXElement;
-            XElement oXElementComment;
+            XElement oXElementAxis;
 
             try
             {
@@ -904,13 +904,13 @@ namespace GartarioWCFLibrary.ModelFile
                     strXElement += "Max=\""              + oChart.oYAxis[i].oMax?.ToString()        + "\" ";
                     strXElement += "> </YAxis>";
 
-                    oXElementComment = XElement.Parse(strXElement);
+                    oXElementAxis = XElement.Parse(strXElement);
 
                     // The series are appended to the axis element in place, so the return value is
                     // not needed here.
-                    AddSerieEntrys(oXElementComment, oChart.oYAxis[i]);
+                    AddSerieEntrys(oXElementAxis, oChart.oYAxis[i]);
 
-                    oXElement.Add(oXElementComment);
+                    oXElement.Add(oXElementAxis);
                 }
 
                 strXElement = @"<XAxis ";
@@ -921,9 +921,9 @@ namespace GartarioWCFLibrary.ModelFile
                 strXElement += "Min=\""              + oChart.oXAxis.oMin?.ToString()       + "\" ";
                 strXElement += "Max=\""              + oChart.oXAxis.oMax?.ToString()       + "\" ";
                 strXElement += "> </XAxis>";
-                oXElementComment = XElement.Parse(strXElement);
+                oXElementAxis = XElement.Parse(strXElement);
 
-                oXElement.Add(oXElementComment);
+                oXElement.Add(oXElementAxis);
 
             }
             catch (Exception e)
