@@ -357,7 +357,7 @@ namespace GartarioWCFLibrary.Model
         //*************************************************************************
         //*************************************************************************
         /// <summary>
-        /// true if this.link is parent from oLink
+        /// true if oLink is a parent of this link, or the same link
         /// </summary>
         /// <param name="oLink">the link to compare</param>
         /// <returns>The check result</returns>
@@ -382,7 +382,7 @@ namespace GartarioWCFLibrary.Model
         //*************************************************************************
         //*************************************************************************
         /// <summary>
-        /// true if this.link is parent from oLink and the Instances are equal. 255 == not equal
+        /// true if oLink is a parent of this link and the Instances are equal. 255 == not equal
         /// </summary>
         /// <param name="oLink">the link to compare</param>
         /// <returns>The check result</returns>
