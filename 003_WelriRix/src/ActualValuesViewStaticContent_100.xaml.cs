@@ -167,11 +167,11 @@ namespace WelriRix
 		{
 			Link oLink;
 			Param oCurrentParam;
-			// bPredefinedSet decides whether the DC rows appear: ULdc and ILdc are shown only when
+			// bUL1Hidden decides whether the DC rows appear: ULdc and ILdc are shown only when
 			// it is true. Only UL1 assigns it. Inside the visible UL1 branch bInternal is false,
 			// so it becomes false there, and it is true when UL1 is missing or internal. The DC
 			// rows therefore show only when the UL1 row is hidden.
-			bool bPredefinedSet = false; //---if one predefined type has not been found already
+			bool bUL1Hidden = false; //---if one predefined type has not been found already
 			DiagramMultiBindings oDiagramMultiBindings = new DiagramMultiBindings();
 			
 			//##################################################################
@@ -199,7 +199,7 @@ namespace WelriRix
 				UL1TextBoxBorder.Child = tmpActualValuesView_TextBoxHandler.GetCurrentTextBoxWithUnit();
 				// This always assigns false, because the branch is entered only when bInternal is
 				// false.
-				bPredefinedSet = oCurrentParam.oProperty.bInternal;
+				bUL1Hidden = oCurrentParam.oProperty.bInternal;
 			}
 			else
 			{
@@ -208,7 +208,7 @@ namespace WelriRix
 				// Hidden rather than Collapsed keeps the row's space, so the rows in the two
 				// columns of each section stay aligned.
 				UL1StackPanel.Visibility = Visibility.Hidden;
-				bPredefinedSet = true;
+				bUL1Hidden = true;
 			}
 			
 			//-----------------------
@@ -264,8 +264,8 @@ namespace WelriRix
 			oLink.uc5ParamID = 2;
 			oCurrentParam = GetCurrentParam(oLink);
 			// Besides the usual null and internal checks, this row is shown only when the UL1 row
-			// was hidden (bPredefinedSet true).
-			if ((oCurrentParam != null) && (oCurrentParam.oProperty.bInternal == false) && (bPredefinedSet == true))
+			// was hidden (bUL1Hidden true).
+			if ((oCurrentParam != null) && (oCurrentParam.oProperty.bInternal == false) && (bUL1Hidden == true))
 			{
 				ULdcLabel.SetBinding(Label.ContentProperty, oDiagramMultiBindings.getBindingByLink(oLink, oCurrentParam));
 				ULdcLabel.ToolTip = CreateLabelWithBinding(oCurrentParam.strResourceToolTip);
@@ -429,7 +429,7 @@ namespace WelriRix
 			oLink.uc5ParamID = 6;
 			oCurrentParam = GetCurrentParam(oLink);
 			// Same rule as ULdc: the row is shown only when the UL1 row was hidden.
-			if ((oCurrentParam != null) && (oCurrentParam.oProperty.bInternal == false) && (bPredefinedSet == true))
+			if ((oCurrentParam != null) && (oCurrentParam.oProperty.bInternal == false) && (bUL1Hidden == true))
 			{
 				ILdcLabel.SetBinding(Label.ContentProperty, oDiagramMultiBindings.getBindingByLink(oLink, oCurrentParam));
 				ILdcLabel.ToolTip = CreateLabelWithBinding(oCurrentParam.strResourceToolTip);

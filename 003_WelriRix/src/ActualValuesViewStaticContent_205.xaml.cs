@@ -181,9 +181,8 @@ namespace WelriRix
             // Device SubDevice 100.130.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
             // A fresh Link is built from the sub-device link for every row, so fields set for an
-            // earlier row do not carry over. c_nThirdTempBorder is 100, the first part of the
-            // address in the section comment.
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            // earlier row do not carry over.
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 1;
@@ -205,7 +204,7 @@ namespace WelriRix
 
             // Device SubDevice 100.130.1.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 1;
             oSubDeviceLink.uc5ParamID = 1;
@@ -226,7 +225,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.2.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 2;
             oSubDeviceLink.uc5ParamID = 1;
@@ -247,7 +246,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 0;
@@ -268,7 +267,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.1.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 1;
             oSubDeviceLink.uc5ParamID = 0;
@@ -289,7 +288,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.2.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 2;
             oSubDeviceLink.uc5ParamID = 0;
@@ -311,7 +310,7 @@ namespace WelriRix
 
             // Device SubDevice 100.130.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 5;
@@ -332,7 +331,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.1.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 1;
             oSubDeviceLink.uc5ParamID = 5;
@@ -353,7 +352,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.2.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 2;
             oSubDeviceLink.uc5ParamID = 5;
@@ -375,7 +374,7 @@ namespace WelriRix
 
             // Device SubDevice 100.130.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 11;
@@ -396,7 +395,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.1.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 1;
             oSubDeviceLink.uc5ParamID = 11;
@@ -417,7 +416,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.2.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 2;
             oSubDeviceLink.uc5ParamID = 11;
@@ -439,7 +438,7 @@ namespace WelriRix
 
             // Device SubDevice 100.130.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 9;
@@ -460,7 +459,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.1.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 1;
             oSubDeviceLink.uc5ParamID = 9;
@@ -481,7 +480,7 @@ namespace WelriRix
             }
             // Device SubDevice 100.130.2.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 130;
             oSubDeviceLink.uc4ParamAssemblyInstance = 2;
             oSubDeviceLink.uc5ParamID = 9;
@@ -503,7 +502,7 @@ namespace WelriRix
 
             // Device SubDevice 100.128.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 128;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 0;
@@ -571,7 +570,7 @@ namespace WelriRix
 
             // Device SubDevice 100.128.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 128;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 3;
@@ -756,7 +755,7 @@ namespace WelriRix
 
             // Device SubDevice 100.128.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 128;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 13;
@@ -784,7 +783,7 @@ namespace WelriRix
 
             // Device SubDevice 100.128.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 128;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 14;
@@ -813,7 +812,7 @@ namespace WelriRix
 
             // Device SubDevice 100.128.0.0
             oSubDeviceLink = new Link(m_oSubDevice.oLink);
-            oSubDeviceLink.uc1GroupSubDeviceID = c_nThirdTempBorder;
+            oSubDeviceLink.uc1GroupSubDeviceID = (byte)DEF.enuGroupSubDeviceIDs.DI;
             oSubDeviceLink.uc3GroupParamAssemblyID = 128;
             oSubDeviceLink.uc4ParamAssemblyInstance = 0;
             oSubDeviceLink.uc5ParamID = 15;

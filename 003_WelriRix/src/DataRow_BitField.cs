@@ -495,7 +495,7 @@ namespace WelriRix
                 myLabel.PreviewKeyDown -= BitFieldOption_PreviewKeyDown;
             }
             // This pairs with the PreviewKeyUp subscription in openParamEditPopUp.
-            _bitfieldPopUp.PreviewKeyUp -= _bitfieldPopUp_PreviewKeyDown;
+            _bitfieldPopUp.PreviewKeyUp -= _bitfieldPopUp_PreviewKeyUp;
             _bitfieldPopUp = null;
 
             // Restores the row handlers that openParamEditPopUp removed, so the row can be opened
@@ -564,7 +564,7 @@ namespace WelriRix
         /// Subscribed to PreviewKeyUp. Escape sets UnDo before closing so the Closed handler
         /// discards the edit; Return closes and commits.
         /// </summary>
-        private void _bitfieldPopUp_PreviewKeyDown(object sender, KeyEventArgs e)
+        private void _bitfieldPopUp_PreviewKeyUp(object sender, KeyEventArgs e)
         {
             if (e.Key == Key.Escape)
             {
@@ -594,7 +594,7 @@ namespace WelriRix
             _bitfield.PreviewKeyUp -= _bitfield_PreviewKeyUp;
 
             CreateBitFieldPopUp();
-            _bitfieldPopUp.PreviewKeyUp += _bitfieldPopUp_PreviewKeyDown;
+            _bitfieldPopUp.PreviewKeyUp += _bitfieldPopUp_PreviewKeyUp;
 
             _bitfield.ParamEditPopUp.IsOpen = false;
             _bitfield.ParamEditPopUp.IsOpen = true;

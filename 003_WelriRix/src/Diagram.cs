@@ -299,33 +299,33 @@ namespace WelriRix
 
             int iCount = _DataList.Count;
 
-            double fcrapMax = m_oCurrentActualValues.afMaxValue[((DiagramSeriesData)_Series.Tag).nParamIndex];
-            double fcrapMin = m_oCurrentActualValues.afMinValue[((DiagramSeriesData)_Series.Tag).nParamIndex];
+            double dSeriesMax = m_oCurrentActualValues.afMaxValue[((DiagramSeriesData)_Series.Tag).nParamIndex];
+            double dSeriesMin = m_oCurrentActualValues.afMinValue[((DiagramSeriesData)_Series.Tag).nParamIndex];
 
             // The limits get a 10 % margin. A minimum is only scaled when it is below -0.001;
             // otherwise the axis starts at 0. For example, limits of 200 and -50 give 220 and -55,
             // and limits of 200 and 5 give 220 and 0.
-            fcrapMax *= 1.1;
-            if (fcrapMin < -0.001)
+            dSeriesMax *= 1.1;
+            if (dSeriesMin < -0.001)
             {
-                fcrapMin *= 1.1;
+                dSeriesMin *= 1.1;
             }
             else
             {
-                fcrapMin = 0.0;
+                dSeriesMin = 0.0;
             }
 
             bool bCreate = false;
-            if (fcrapMax > dMaxRange)
+            if (dSeriesMax > dMaxRange)
             {
-                dMaxRange = fcrapMax;
+                dMaxRange = dSeriesMax;
 
                 bCreate = true;
             }
 
-            if (fcrapMin < dMinRange)
+            if (dSeriesMin < dMinRange)
             {
-                dMinRange = fcrapMin;
+                dMinRange = dSeriesMin;
 
                 bCreate = true;
             }
@@ -1110,8 +1110,8 @@ namespace WelriRix
                 foreach (DiscontinuousLineSeries firstLineSeries in oCharts.Series)
                 {
                     int nAxisNr = ((DiagramSeriesData)firstLineSeries.Tag).nAxisNr;
-                    double fcrapMax = m_oCurrentActualValues.afMaxValue[((DiagramSeriesData)firstLineSeries.Tag).nParamIndex];
-                    double fcrapMin = m_oCurrentActualValues.afMinValue[((DiagramSeriesData)firstLineSeries.Tag).nParamIndex];
+                    double dSeriesMax = m_oCurrentActualValues.afMaxValue[((DiagramSeriesData)firstLineSeries.Tag).nParamIndex];
+                    double dSeriesMin = m_oCurrentActualValues.afMinValue[((DiagramSeriesData)firstLineSeries.Tag).nParamIndex];
                     // Überprüfung ob die neuen Ranges in Y-Axis sind.
                     if (firstLineSeries.YAxis.Range != null)
                     {
@@ -1123,27 +1123,27 @@ namespace WelriRix
 
                     // This uses the same 10 % margin rule as addPointsToSeries. Limits of 200 and
                     // -50 give 220 and -55, and any minimum of -0.001 or above gives 0.
-                    fcrapMax *= 1.1;
-                    if (fcrapMin < -0.001)
+                    dSeriesMax *= 1.1;
+                    if (dSeriesMin < -0.001)
                     {
-                        fcrapMin *= 1.1;
+                        dSeriesMin *= 1.1;
                     }
                     else
                     {
-                        fcrapMin = 0.0;
+                        dSeriesMin = 0.0;
                     }
                     // Wenns sich um einen größeren Wert als die Range handelt, ändert sich die Range.
                     bool bCreate = false;
-                    if (dMaxRange[nAxisNr] < fcrapMax)
+                    if (dMaxRange[nAxisNr] < dSeriesMax)
                     {
-                        dMaxRange[nAxisNr] = fcrapMax;
+                        dMaxRange[nAxisNr] = dSeriesMax;
 
                         bCreate = true;
                     }
 
-                    if (dMinRange[nAxisNr] > fcrapMin)
+                    if (dMinRange[nAxisNr] > dSeriesMin)
                     {
-                        dMinRange[nAxisNr] = fcrapMin;
+                        dMinRange[nAxisNr] = dSeriesMin;
 
                         bCreate = true;
                     }
@@ -1266,22 +1266,22 @@ namespace WelriRix
                 try
                 {
                     object oNewValue = oParamTmp.GetValueFromValue(oParamSetEntry.aulValue[nIndex]);
-                    float fCrap;
+                    float fValue;
                     if (oNewValue.GetType() == typeof(ulong))
                     {
-                        fCrap = (ulong)oNewValue;
+                        fValue = (ulong)oNewValue;
                     }
                     else if (oNewValue.GetType() == typeof(long))
                     {
-                        fCrap = (int)(long)oNewValue;
+                        fValue = (int)(long)oNewValue;
                     }
                     else
                     {
-                        fCrap = (float)oNewValue;
+                        fValue = (float)oNewValue;
                     }
                     // The float is widened to double and rounded to three decimals, so 12.34567
                     // becomes 12.346.
-                    return Math.Round(fCrap, 3);
+                    return Math.Round(fValue, 3);
                 }
                 catch { }
             }

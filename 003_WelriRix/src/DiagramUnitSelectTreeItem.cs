@@ -184,12 +184,12 @@ namespace WelriRix
             // parameter both select it.
             if (hasUnitElements(PropertyUnit.DHD) || hasUnitElements(PropertyUnit.dh))
             {
-                var comobobBoxItem = new DiagramComboBoxItem(PropertyUnit.DHD, this, m_oImageTreeViewItemSD, m_nAxisNr, m_oDiagram, m_nChartNr, this);
-                m_oComboBox.Items.Add(comobobBoxItem);
+                var oComboBoxItem = new DiagramComboBoxItem(PropertyUnit.DHD, this, m_oImageTreeViewItemSD, m_nAxisNr, m_oDiagram, m_nChartNr, this);
+                m_oComboBox.Items.Add(oComboBoxItem);
 
                 if (oParam != null && (oParam.oProperty.oUnit == PropertyUnit.DHD || oParam.oProperty.oUnit == PropertyUnit.dh))
                 {
-                    m_oComboBox.SelectedItem = comobobBoxItem;
+                    m_oComboBox.SelectedItem = oComboBoxItem;
                     bSelectedItem = true;
                 }
             }

@@ -176,12 +176,12 @@ namespace WelriRix
 
             // build the Context Menue
             ContextMenu myContextMenue = new System.Windows.Controls.ContextMenu();
-            MenuItem separator = new MenuItem();
+            MenuItem oMenuItemOptions = new MenuItem();
             myContextMenue.Items.Add(oMenueItemCollapse);
             myContextMenue.Items.Add(oMenueItemExand);
-            myContextMenue.Items.Add(separator);
+            myContextMenue.Items.Add(oMenuItemOptions);
             //Placeholder for Option Menue item
-            separator.SetBinding(MenuItem.HeaderProperty, LanguageHelper.GetTranslatorBinding("DiagramsExplorerParameterItemContextMenueOptions"));
+            oMenuItemOptions.SetBinding(MenuItem.HeaderProperty, LanguageHelper.GetTranslatorBinding("DiagramsExplorerParameterItemContextMenueOptions"));
 
             // Create first Diagram Treeviewitem
             DiagramsTreeViewItem oDiagramsTreeViewItem1 = new DiagramsTreeViewItem(m_oDiagramsRootItem, 0, m_oDiagram);

@@ -95,8 +95,8 @@ namespace WelriRix
             App.MyLanguageHandler.LanguageChanged += new Language.LanguageHandler.LanguageUpdatedHandler(ParamLoggerViewContent_LanguageChanged);
             // The view stays attached to the history object captured above; its add, remove and
             // clear events keep the table in step with it.
-            currentChangeHistory.ChangeHistoryChanged +=new EventHandler(CurrentDataLogger_DataLoggerChanged);
-            this.ParamLoggerDataGrid.SelectedCellsChanged += DataLoggerDataGrid_SelectedCellsChanged;
+            currentChangeHistory.ChangeHistoryChanged +=new EventHandler(CurrentChangeHistory_ChangeHistoryChanged);
+            this.ParamLoggerDataGrid.SelectedCellsChanged += ParamLoggerDataGrid_SelectedCellsChanged;
             this.Loaded += ParamLoggerViewContent_Loaded;
             this.Unloaded += ParamLoggerViewContent_Unloaded;
         }
@@ -667,7 +667,7 @@ namespace WelriRix
         /// <param name="sender">   Source of the event. </param>
         /// <param name="e">        Selected cells changed event information. </param>
         /// --------------------------------------------------------------------------------
-        private void DataLoggerDataGrid_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
+        private void ParamLoggerDataGrid_SelectedCellsChanged(object sender, SelectedCellsChangedEventArgs e)
         {
             ulong myCounterEntry;
             int? entryIndex;
@@ -700,7 +700,7 @@ namespace WelriRix
         /// <param name="sender">   Source of the event. </param>
         /// <param name="e">        Event information. </param>
         /// ---------------------------------------------------------------------
-        private void CurrentDataLogger_DataLoggerChanged(object sender, EventArgs e)
+        private void CurrentChangeHistory_ChangeHistoryChanged(object sender, EventArgs e)
         {
             try
             {
@@ -796,7 +796,7 @@ namespace WelriRix
         private void ParamLoggerViewContent_Unloaded(object sender, RoutedEventArgs e)
         {
             App.MyLanguageHandler.LanguageChanged -= new Language.LanguageHandler.LanguageUpdatedHandler(ParamLoggerViewContent_LanguageChanged);
-            currentChangeHistory.ChangeHistoryChanged -= new EventHandler(CurrentDataLogger_DataLoggerChanged);
+            currentChangeHistory.ChangeHistoryChanged -= new EventHandler(CurrentChangeHistory_ChangeHistoryChanged);
             m_bHandlersDetached = true;
         }
 
@@ -806,7 +806,7 @@ namespace WelriRix
             {
                 m_bHandlersDetached = false;
                 App.MyLanguageHandler.LanguageChanged += new Language.LanguageHandler.LanguageUpdatedHandler(ParamLoggerViewContent_LanguageChanged);
-                currentChangeHistory.ChangeHistoryChanged += new EventHandler(CurrentDataLogger_DataLoggerChanged);
+                currentChangeHistory.ChangeHistoryChanged += new EventHandler(CurrentChangeHistory_ChangeHistoryChanged);
                 ParamLoggerViewContent_LanguageChanged(this, null);
             }
         }

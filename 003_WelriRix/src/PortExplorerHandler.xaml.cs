@@ -974,14 +974,14 @@ namespace WelriRix
                     return;
                 }
 
-                ChangeFwIdsWindow oFirmwareUpdateWindow = new ChangeFwIdsWindow(oDevice);
+                ChangeFwIdsWindow oChangeFwIdsWindow = new ChangeFwIdsWindow(oDevice);
 
                 String strIcon = "pack://application:,,,/Resources/Icons/ChangeFwIDs.png";
 
-                oFirmwareUpdateWindow.SetBinding(Window.TitleProperty, LanguageHelper.GetTranslatorBinding("ChangeFwIdsWindowTitle"));
-                oFirmwareUpdateWindow.Icon = new ImageSourceConverter().ConvertFromString(strIcon) as ImageSource;
-                oFirmwareUpdateWindow.Owner = Window.GetWindow(this);
-                oFirmwareUpdateWindow.ShowDialog();
+                oChangeFwIdsWindow.SetBinding(Window.TitleProperty, LanguageHelper.GetTranslatorBinding("ChangeFwIdsWindowTitle"));
+                oChangeFwIdsWindow.Icon = new ImageSourceConverter().ConvertFromString(strIcon) as ImageSource;
+                oChangeFwIdsWindow.Owner = Window.GetWindow(this);
+                oChangeFwIdsWindow.ShowDialog();
             }
         }
 
