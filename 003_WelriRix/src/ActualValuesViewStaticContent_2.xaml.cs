@@ -154,7 +154,7 @@ namespace WelriRix
                 MyStatusItemsControlHandler.m_eMessagesChanged += this.StatusItemsControlHandler_MessagesChanged;
                 // The same nonzero test as StatusItemsControlHandler_MessagesChanged, so the
                 // initial state matches later updates.
-                if ((MyStatusItemsControlHandler.GetCurrentParameter().ulValue & 0xFFFFFFFFFFFFFFFF) > 0)
+                if ((MyStatusItemsControlHandler.GetCurrentParameter().ulValue & ~c_ulStatusMask) > 0)
                 {
                     this.StatusBlinkingStoryboard.Begin();
                 }
@@ -218,9 +218,9 @@ namespace WelriRix
 
         private void StatusItemsControlHandler_MessagesChanged(object sender, EventArgs e)
         {
-            // Masking with all 64 bits changes nothing, so the status heading blinks whenever any
+            // c_ulStatusMask masks out no bit, so the status heading blinks whenever any
             // bit of the raw value is set. The error heading instead follows AreMessagesPresent.
-            if ((((ActualValuesView_ItemsControlHandler)sender).GetCurrentParameter().ulValue & 0xFFFFFFFFFFFFFFFF) > 0)
+            if ((((ActualValuesView_ItemsControlHandler)sender).GetCurrentParameter().ulValue & ~c_ulStatusMask) > 0)
             {
                 this.StatusBlinkingStoryboard.Begin();
             }

@@ -93,7 +93,7 @@ namespace WelriRix
 
                     toggleButton.Tag = counter;
                     toggleButton.Background = Brushes.Transparent;
-                    toggleButton.Style = (Style)((BitFieldControl)(this._bitfield)).FindResource("ToggleButtonBitFieldStyle");
+                    toggleButton.Style = (Style)this._bitfield.FindResource("ToggleButtonBitFieldStyle");
                     toggleButton.SetBinding(ContentControl.ContentProperty, LanguageHelper.GetTranslatorBinding(myBitField));
                     toggleButton.IsEnabled = false;
 

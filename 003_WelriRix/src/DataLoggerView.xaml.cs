@@ -385,7 +385,7 @@ namespace WelriRix
             if (foundrows.Length != 0)
             {
                 var row = dataTable.Rows.IndexOf(foundrows.First());
-                dataTable.Rows.RemoveAt(Convert.ToInt32(row));
+                dataTable.Rows.RemoveAt(row);
             }
         }
 

@@ -258,7 +258,7 @@ namespace WelriRix
             {
                 // Returns the label's current text, whether it came from the binding or from the
                 // setter. A null label content throws here.
-                return (string)m_oTextLabel.Content.ToString();
+                return m_oTextLabel.Content.ToString();
             }
             set
             {
@@ -346,7 +346,7 @@ namespace WelriRix
         {
             // m_oBinding keeps the binding last set here. SetLabelContentBinding and the Text
             // setter do not update it.
-            m_oTextLabel.SetBinding(ContentControl.ContentProperty, (BindingBase)oBinding);
+            m_oTextLabel.SetBinding(ContentControl.ContentProperty, oBinding);
             m_oBinding = oBinding;
         }
         /// <summary>

@@ -43,7 +43,7 @@ namespace WelriRix
             // Subscribed after InitializeComponent so handlers always find the named controls
             // created; Window_Closing and Window_Closed remove both subscriptions.
             m_oFirmware.m_eFirmwareChanged += Event_FirmwareChanged;
-            (App.MyModelAccess as ModelAccess).ModelChanged += Event_ModelChanged;
+            App.MyModelAccess.ModelChanged += Event_ModelChanged;
         }
 
         private void
@@ -56,7 +56,7 @@ namespace WelriRix
 
             // Look up the device again by location each time, because the model may hand out a new
             // Device object.
-            oDevice = (App.MyModelAccess as ModelAccess).GetDevice(m_oDevice.strLocation);
+            oDevice = App.MyModelAccess.GetDevice(m_oDevice.strLocation);
             if (oDevice == null)
             {
                 // With the device gone, only the buttons refresh. GetDevice returning null then
@@ -599,7 +599,7 @@ namespace WelriRix
                 m_oFirmware = null;
             }
 
-            (App.MyModelAccess as ModelAccess).ModelChanged -= Event_ModelChanged;
+            App.MyModelAccess.ModelChanged -= Event_ModelChanged;
         }
 
         private void
@@ -611,7 +611,7 @@ namespace WelriRix
                 m_oFirmware = null;
             }
 
-            (App.MyModelAccess as ModelAccess).ModelChanged -= Event_ModelChanged;
+            App.MyModelAccess.ModelChanged -= Event_ModelChanged;
         }
 
         private void

@@ -93,7 +93,7 @@ namespace WelriRix
             // a drag.
             if ((e.LeftButton == MouseButtonState.Pressed) &&
                 dragStarted &&
-                ((dragStartedImageTreeViewItem as ImageTreeViewItem) == (sender as ImageTreeViewItem)))
+                (dragStartedImageTreeViewItem == (sender as ImageTreeViewItem)))
             {
                 // do not start drag&drop if mouse cursor out of drag distance
                 if (Math.Abs(diff.X) > SystemParameters.MinimumHorizontalDragDistance ||

@@ -530,7 +530,7 @@ namespace WelriRix
             // An underscore and a yyyyMMdd-HHmm stamp are appended, 13 characters. The resolution
             // is one minute, so two saves in the same minute propose the same name.
             oSaveParamFileDlg.FileName = strFileName + "_" + DateTime.Now.ToString("yyyyMMdd-HHmm");
-            oSaveParamFileDlg.DefaultExt = ".gartario";
+            oSaveParamFileDlg.DefaultExt = App.GartarioFileExtension;
             oSaveParamFileDlg.Filter = "Gartario Files (.gartario)|*.gartario";
 
             Settings oSettings = new Settings();
@@ -553,7 +553,7 @@ namespace WelriRix
                     "Application Error", MessageBoxButton.OKCancel, MessageBoxImage.Error);
                 oSaveParamFileDlg = new SaveFileDialog();
                 oSaveParamFileDlg.FileName = "Gartario-" + DateTime.Now.ToString("yyyyMMdd-HHmm");
-                oSaveParamFileDlg.DefaultExt = ".gartario";
+                oSaveParamFileDlg.DefaultExt = App.GartarioFileExtension;
                 oSaveParamFileDlg.Filter = "Gartario Files (.gartario)|*.gartario";
                 try
                 {

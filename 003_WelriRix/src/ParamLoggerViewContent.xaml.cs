@@ -461,7 +461,7 @@ namespace WelriRix
                 var rowIndex = dataTable.Rows.IndexOf(row.First());
                 // Removing from Rows deletes the row outright rather than marking it as deleted,
                 // so it leaves the view at once.
-                dataTable.Rows.RemoveAt(Convert.ToInt32(rowIndex));
+                dataTable.Rows.RemoveAt(rowIndex);
             }
         }
 

@@ -397,7 +397,7 @@ namespace WelriRix
                             {
                                 this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Normal, (Action)delegate
                                 {
-                                    Param oParamElement = ((ParamAssembly)myParamElement.ListElement).listParam[(int)ListCounter];
+                                    Param oParamElement = ((ParamAssembly)myParamElement.ListElement).listParam[ListCounter];
 
                                     // Header rule for a run of parameters. The expression reduces
                                     // to: first parameter, or current and previous differ in

@@ -744,7 +744,7 @@ namespace WelriRix
                 // Create Open-File Dialog Window
                 Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
                 dlg.FileName = "GartarioFile";
-                dlg.DefaultExt = ".gartario";
+                dlg.DefaultExt = App.GartarioFileExtension;
                 dlg.Filter = "Gartario Files (.gartario)|*.gartario";
 
                 // Set Loadable Directory to CachedParamDirectory
@@ -810,7 +810,7 @@ namespace WelriRix
                 // Without a device location nothing is copied and no message is written.
                 if (!strLocation.Equals(""))
                 {
-                    if ((ReturnCode)ReturnCode.OK == ModelAccessWrapper.CopyItem(strLocation, oLink))
+                    if (ReturnCode.OK == ModelAccessWrapper.CopyItem(strLocation, oLink))
                     {
                         List<Object> oContent = new List<Object>();
                         oContent.Add(LanguageHelper.GetTranslatorBinding("MessageAreaMessageCopyItem"));
