@@ -47,10 +47,9 @@ namespace WelriRix
 
         private bool AddToConnectionList(string name, string adress, ushort port)
         {
-            ConnectionElement TempConnection = new ConnectionElement(); ;
             // The lookup returns a fresh empty element when the address is unknown, so a null
             // AdressString means "not listed" and that element becomes the new entry.
-            TempConnection = GetConnectionByAdress(adress);
+            ConnectionElement TempConnection = GetConnectionByAdress(adress);
             if (TempConnection.AdressString != null)
             {
                 // For a known address the name and port are overwritten. For example, ("Lab",

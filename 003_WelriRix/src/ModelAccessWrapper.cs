@@ -817,8 +817,7 @@ namespace WelriRix
         /// </summary>
         public static ReturnCode CopyItem(String strLocationSource, Link oLinkSource)
         {
-            ReturnCode oRC = App.MyModelAccess.CopyItem(strLocationSource, oLinkSource);
-            return oRC;
+            return App.MyModelAccess.CopyItem(strLocationSource, oLinkSource);
         }
 
         public static ReturnCode PasteItemTo(String strLocationDestination, Link oLinkDestination)

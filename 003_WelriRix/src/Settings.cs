@@ -121,8 +121,7 @@ namespace WelriRix
         {
             get
             {
-                string strTemp = Properties.Settings.Default.LanguageCode;
-                return strTemp;
+                return Properties.Settings.Default.LanguageCode;
             }
             set
             {
