@@ -1,6 +1,6 @@
 // Stands in for the device hardware, which is not here. This program plays the device side of
 // the telegram protocol (frame layout: comment at the top of
-// 001_GartarioServiceLibrary/src/Data/Telegram.cs), written from the service's side of it.
+// GartarioServiceLibrary/src/Data/Telegram.cs), written from the service's side of it.
 //   no arguments        virtual device on stdin/stdout in ChannelVirtual's hex format
 //                       ("12,3C," both ways, no newline); the service starts it as
 //                       Resources\Virtual_L1a.exe ... Virtual_L201.exe and the name gives the

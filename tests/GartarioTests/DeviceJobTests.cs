@@ -493,7 +493,7 @@ namespace GartarioTests
             // the service looks for its simulators in Resources beside its assembly
             string strResources = Path.Combine(Path.GetDirectoryName(new Uri(typeof(GartarioServiceCom).Assembly.CodeBase).LocalPath), "Resources");
             Directory.CreateDirectory(strResources);
-            File.Copy(Path.Combine(ServiceHostFixture.s_strRoot, "001_GartarioServiceLibrary", "bin", ServiceHostFixture.BuildConfiguration(), "net48", "Resources", "Virtual_L201.exe"),
+            File.Copy(Path.Combine(ServiceHostFixture.s_strRoot, "GartarioServiceLibrary", "bin", ServiceHostFixture.BuildConfiguration(), "net48", "Resources", "Virtual_L201.exe"),
                       Path.Combine(strResources, "Virtual_L201.exe"), true);
 
             ServiceHost oHost = new ServiceHost(typeof(GartarioService));

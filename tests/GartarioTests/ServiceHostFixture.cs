@@ -27,7 +27,7 @@ namespace GartarioTests
         {
             Directory.CreateDirectory(m_strStateDir);
             Environment.SetEnvironmentVariable("GARTARIO_DEVICE_STATE", m_strStateDir);
-            string strExe = Path.Combine(s_strRoot, "001_GartarioServiceLibrary", "bin", BuildConfiguration(), "net48", "GartarioServiceLibrary.exe");
+            string strExe = Path.Combine(s_strRoot, "GartarioServiceLibrary", "bin", BuildConfiguration(), "net48", "GartarioServiceLibrary.exe");
             try
             {
                 m_oProcess = StartMono(strExe);
