@@ -1,4 +1,4 @@
-// Example of the client library (002): uses ModelAccess as 003's ConnectionHandler does.
+// Example of the client library: uses ModelAccess as the WPF program's ConnectionHandler does.
 // Connects to the service, signs on, opens the device on 127.0.0.1 (the device stand-in on
 // 127.0.0.1:8552), prints its parameters, writes one value, reads it back and disconnects.
 //   GartarioExample.exe [link [value]]     default: 2_0_1_0_0 (SPEED of the stand-in) 1600

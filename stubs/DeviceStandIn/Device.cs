@@ -1,6 +1,6 @@
 // Stands in for the device hardware: the small device the stand-in keeps (device number, FC
 // lists, group sub-devices, parameter assemblies, data logger, actual values, firmware and
-// bootloader) and its answer to each telegram the service sends (notes/server-001.md §4.4).
+// bootloader) and its answer to each telegram the service sends.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

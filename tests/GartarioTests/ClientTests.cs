@@ -17,7 +17,7 @@ namespace GartarioTests
 {
     /// <summary>
     /// One ModelAccess for the client tests (its connection is static): connected, signed on as
-    /// 003's ConnectionHandler does, with the Ethernet stand-in opened by its IP, and the model
+    /// the WPF program's ConnectionHandler does, with the Ethernet stand-in opened by its IP, and the model
     /// events it received
     /// </summary>
     public class ClientFixture : IDisposable
@@ -238,7 +238,7 @@ namespace GartarioTests
             Assert.Null(oMA.GetDevice(c_strIP));
             Assert.True(m_oFixture.HasEvent("Disconnect from Server", null));
             Assert.Equal(ReturnCode.DisconnectFromServer, oMA.DoOrder("", new Link(), OrderCode.CheckAlive));
-            Assert.Equal(ReturnCode.Unknown_Location, oMA.Reset(c_strIP, new Link("2")));      // slip 7: no exception
+            Assert.Equal(ReturnCode.Unknown_Location, oMA.Reset(c_strIP, new Link("2")));      // no exception
             Assert.Equal(ReturnCode.OK, oMA.AbortConnectServer());
             Assert.NotEqual(ReturnCode.OK, oMA.ConnectServer("localhost", 8549));     // no service there
             Assert.False(oMA.IsConnected());
@@ -265,7 +265,7 @@ namespace GartarioTests
             Assert.Contains(FC.BlockTransferRequest, oMA.GetDevice(c_strIP).aoFC);
             Assert.Equal(PropertyUnit.TEMP_DEGREE_C, oMA.GetParam(c_strIP, new Link("2_1_2_0_3")).oProperty.oUnit);
             Assert.Null(oMA.GetParam(c_strIP, new Link("2_1_0_0_9")));
-            // the service's code of a read comes through (slip 2 of notes/client-002.md)
+            // the service's code of a read comes through
             Assert.Equal(ReturnCode.Unknown_Param, (ReturnCode)oMA.ReadParam(c_strIP, new Link("2_1_0_0_9")).m_unRC);
             Assert.Null(oMA.GetDevice("192.0.2.1"));
         }

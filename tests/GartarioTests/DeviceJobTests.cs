@@ -203,7 +203,7 @@ namespace GartarioTests
             Wait<InfoParam>(InformationTyp.AddParam, c_strPort, new byte[] { 2, 0, 0, 0, 1 }, o => o.strSymbol == "VERSION" && o.ulValue == 2);
             Wait<InfoParamLinkList>(InformationTyp.AddDatalogger, c_strPort, new byte[] { 2, 0, 255, 255, 255 });
             Wait<InfoParamLinkList>(InformationTyp.AddActualValues, c_strPort, new byte[] { 2, 1, 255, 255, 255 });
-            // no RemoveDevice for a device that was not known before (slip 6)
+            // no RemoveDevice for a device that was not known before
             lock (m_oSession.m_listInformation)
             {
                 Assert.DoesNotContain(m_oSession.m_listInformation, o => o.m_unInfoTyp == (uint)InformationTyp.RemoveDevice && o.m_strPortName == c_strPort);

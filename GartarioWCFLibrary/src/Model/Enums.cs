@@ -119,7 +119,7 @@ namespace GartarioWCFLibrary.Model
         FirmwareUpdateIsEraseFlash = 0x3214,
         FirmwareUpdateIsProgrammingFlash = 0x3215,
 
-        // names the WPF client (003) uses: aliases of the members above with the same meaning
+        // names the WPF client uses: aliases of the members above with the same meaning
         Ok = OK,
         returnOK = OK,
         SUCCESS = OK,
@@ -231,7 +231,7 @@ namespace GartarioWCFLibrary.Model
         START_BOOTLOADER = 140,
         START_HW_TEST = 141,
 
-        // names the WPF client (003) uses: aliases of the members above with the same meaning
+        // names the WPF client uses: aliases of the members above with the same meaning
         SaveCustomer = SAVE_CUSTOMER,
         LoadCustomer = LOAD_CUSTOMER,
         SaveFactory = SAVE_FACTORY,
@@ -268,7 +268,7 @@ namespace GartarioWCFLibrary.Model
         LINK = 13,
         LINK_SHORT = 14,
 
-        // names the WPF client (003) uses: aliases of the members above with the same meaning
+        // names the WPF client uses: aliases of the members above with the same meaning
         UINT8 = U8,
         UINT16 = U16,
         UINT32 = U32,
@@ -326,7 +326,7 @@ namespace GartarioWCFLibrary.Model
         TIME_UTC = 35,
         VOLTAGE_V = 36,
 
-        // names the WPF client (003) uses: aliases of the members above with the same meaning
+        // names the WPF client uses: aliases of the members above with the same meaning
         OnOff = ON_OFF,
         Boolean = ON_OFF,
         logical = ON_OFF,
@@ -533,7 +533,7 @@ namespace GartarioWCFLibrary.Model
         IP,
         UNKNOWN,
 
-        // names the WPF client (003) uses: aliases of the members above with the same meaning
+        // names the WPF client uses: aliases of the members above with the same meaning
         RS232 = COM,
         Ethernet = IP,
         // the WPF client's port kinds with no counterpart here
@@ -559,7 +559,7 @@ namespace GartarioWCFLibrary.Model
         DONE = 0x40,
         ERROR = 0x80,
 
-        // names the WPF client (003) uses: aliases of the members above with the same meaning
+        // names the WPF client uses: aliases of the members above with the same meaning
         FW_STATE_BOOTMODE = BootMode,
         FW_STATE_PROC_BOOT = BootMode,
         FW_STATE_DEBUG = Debug,
