@@ -452,6 +452,12 @@ namespace GartarioTests
             Assert.Equal(ReturnCode.OK, oMA.Quit(strFile, new Link("2_0")));
             Assert.Equal(ReturnCode.OK, oMA.CloseFile(strFile));
             Assert.Null(oMA.GetLocation(strFile));
+
+            // a file value that the device refuses (above SPEED's maximum 3000) fails the switch
+            strFile = SavedFile(oMA, "refused.gartario");
+            Assert.Equal(ReturnCode.OK, oMA.WriteParamLong(strFile, oSpeed, 5000));
+            Assert.NotEqual(ReturnCode.OK, oMA.SwitchToVirtual(strFile));
+            Assert.Equal(ReturnCode.OK, oMA.CloseFile(strFile));
         }
 
         [Fact]

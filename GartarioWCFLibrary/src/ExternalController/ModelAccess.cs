@@ -2309,8 +2309,8 @@ namespace GartarioWCFLibrary.ExternalController
                         oRC = WriteParamLong(strLocation, oLink, ucInstance);
                         System.Threading.Thread.Sleep(100);
                     }
-                    // The return code of the transmit is not passed on. The method returns OK once
-                    // this point is reached without an exception.
+                    // The return code of the transmit is the result: OK only when the file's values
+                    // reached the virtual device.
                     oRC = TransmitObjectTo(new Link(), (Device)oTmpDevice, oLocation.strLocation, new Link(), true);
                 }
                 catch
@@ -2318,7 +2318,7 @@ namespace GartarioWCFLibrary.ExternalController
                     return (ReturnCode.Exception);
                 }
             }
-            return (ReturnCode.OK);
+            return (oRC);
         }
 
         /// <summary>
