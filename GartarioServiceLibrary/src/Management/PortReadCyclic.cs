@@ -583,8 +583,11 @@ namespace GartarioServiceLibrary.Management
                         // Update data logger param
                         oLink.uc5ParamID = 0;
                         // The local maximum only grows. If the parameter value drops below it, the
-                        // old maximum is kept.
+                        // old maximum is kept. A maximum that was not available gives way to the
+                        // counter just read, and reading starts again from its last 64 entries.
                         ulong ulMaxEntryNo = GetParam(oLink).ulValue;
+                        if (oSD.oDataLogger.ulMaxEntryNo == 0xFFFFFFFFFFFFFFFF)
+                            oSD.oDataLogger.ulNextEntryNo = oSD.oDataLogger.ulMaxEntryNo = 0;
                         if (oSD.oDataLogger.ulMaxEntryNo < ulMaxEntryNo)
                             oSD.oDataLogger.ulMaxEntryNo = ulMaxEntryNo;
 
