@@ -45,6 +45,14 @@ namespace WelriRix
         }
 
         /// <summary>
+        /// One entry for two units (named after the first) on axis nAxisNr of chart nChartNr; its series items have oParent as parent.
+        /// </summary>
+        public DiagramComboBoxItem(PropertyUnit oPropertyUnit1, PropertyUnit oPropertyUnit2, DiagramUnitSelectTreeItem oSelectTreeItem, ImageTreeViewItem oImageTreeViewItemSD, int nAxisNr, Diagram oDiagram, int nChartNr, DiagramUnitSelectTreeItem oParent)
+            : this(new List<PropertyUnit> { oPropertyUnit1, oPropertyUnit2 }, oSelectTreeItem, oImageTreeViewItemSD, nAxisNr, oDiagram, nChartNr, oParent)
+        {
+        }
+
+        /// <summary>
         /// nChartNr -1 (and oParent null) builds the series items with the constructor for a new chart.
         /// </summary>
         private DiagramComboBoxItem(List<PropertyUnit> listUnit, DiagramUnitSelectTreeItem oSelectTreeItem, ImageTreeViewItem oImageTreeViewItemSD, int nAxisNr, Diagram oDiagram, int nChartNr, DiagramUnitSelectTreeItem oParent)

@@ -184,7 +184,7 @@ namespace WelriRix
             // parameter both select it.
             if (hasUnitElements(PropertyUnit.DHD) || hasUnitElements(PropertyUnit.dh))
             {
-                var oComboBoxItem = new DiagramComboBoxItem(PropertyUnit.DHD, this, m_oImageTreeViewItemSD, m_nAxisNr, m_oDiagram, m_nChartNr, this);
+                var oComboBoxItem = new DiagramComboBoxItem(PropertyUnit.DHD, PropertyUnit.dh, this, m_oImageTreeViewItemSD, m_nAxisNr, m_oDiagram, m_nChartNr, this);
                 m_oComboBox.Items.Add(oComboBoxItem);
 
                 if (oParam != null && (oParam.oProperty.oUnit == PropertyUnit.DHD || oParam.oProperty.oUnit == PropertyUnit.dh))
